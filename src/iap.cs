@@ -1,0 +1,19 @@
+using UnityEngine;
+using TMPro;
+
+public class iap : MonoBehaviour
+{
+    public terms Terms;
+
+
+    public bool Subscribe()
+    {
+        return false;
+    }
+
+    public void Initialize()
+    {
+    }
+
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class lic_validator : MonoBehaviour
+{
+
+}

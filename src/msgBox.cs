@@ -1,0 +1,54 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+/// <summary>
+/// Shows globals.sMessageBoxMessage whenever it changes and hides it 4 seconds later.
+/// </summary>
+public class msgBox : MonoBehaviour
+{
+	public GameObject goMsgBox;
+	public TextMeshProUGUI txtMessage;
+
+	private string sMessageBoxMessagePrev = "";
+
+	/// <summary>
+	/// Clearing both strings keeps Update from showing the box again.
+	/// </summary>
+	public void msgBoxHide()
+	{
+		globals.sMessageBoxMessage = "";
+		sMessageBoxMessagePrev = "";
+		goMsgBox.SetActive(false);
+	}
+
+	private IEnumerator MsgBoxHide(float time)
+	{
+		yield return new WaitForSeconds(time);
+		msgBoxHide();
+		yield break;
+	}
+
+	void Start()
+	{
+		goMsgBox.SetActive(false);
+	}
+
+	void Update()
+	{
+		// Posting the same text twice does nothing. Each new text starts its own hide timer, so an
+		// earlier timer can hide a newer message early.
+		if (globals.sMessageBoxMessage != sMessageBoxMessagePrev)
+		{
+			txtMessage.text
+				= globals.sMessageBoxMessage;
+			sMessageBoxMessagePrev = globals.sMessageBoxMessage;
+			goMsgBox.SetActive(true);
+			StartCoroutine(this.MsgBoxHide(4.0f));
+		}
+	}
+
+
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Translates the stop confirmation dialog every frame.
+/// </summary>
+public class translator_dialog : MonoBehaviour
+{
+    public Text txtMessage;
+    public Text txtBack;
+    public Text txtForward;
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // This key is looked up again on every frame.
+        txtMessage.text = parser.Txt("_YOU_ARE_DISCONTINUING_THE_USE_OF_THE_BREAK_PRO_PROGRAM_AND_THE_REMINDERS_OF_BREAK_EXERCISE");
+        txtBack.text = parser.Txt("_CANCEL");
+        txtForward.text = parser.Txt("_STOP");
+    }
+}
