@@ -55,7 +55,7 @@ public class ApiClient
 
         foreach (var baseUrl in SERVERS)
         {
-            string url = baseUrl + "/" + endpoint;
+            string url = globals.ServerUrl(baseUrl + "/" + endpoint);
             try
             {
                 Debug.Log("ApiClient -> " + url);

@@ -14,7 +14,7 @@ public class ClipboardHelper
     {
         if (m_systemCopyBufferProperty == null)
         {
-            m_systemCopyBufferProperty = typeof(GUIUtility).GetProperty("systemCopyBuffer", BindingFlags.NonPublic | BindingFlags.Static);
+            m_systemCopyBufferProperty = typeof(GUIUtility).GetProperty("systemCopyBuffer", BindingFlags.Public | BindingFlags.Static);
  
             if (m_systemCopyBufferProperty == null)
                 throw new Exception("Can't access internal member 'GUIUtility.systemCopyBuffer' it may have been removed / renamed");

@@ -300,7 +300,7 @@ public class FavouriteList : MonoBehaviour
 
     private void SelectHighestFavouriteList()
     {
-        var favs = db.ListFavoriteCodes(ascending: true);
+        var favs = db.ListFavoriteCodes(sortByNameAsc: true);
         globals.allFavs = favs;
 
         if (favs == null || favs.Count == 0)

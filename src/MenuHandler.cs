@@ -418,7 +418,7 @@ public class MenuHandler : MonoBehaviour
                     MenuPlayerBig.SetActive(false);
                 }
                 if (globals.Orientation ==
-                    DeviceOrientation.LandscapeRight)
+                    DeviceOrientation.LandscapeLeft)
                 {
                     MenuPlayerP.SetActive(false);
                     MenuPlayerBig.SetActive(true);

@@ -1150,7 +1150,7 @@ public class dbUser: MonoBehaviour
 
             // Only the first 20 characters of the licence code go into the URL; the loop above
             // guarantees at least 20, so Substring cannot throw here.
-            url = globals.sReportingServer + "/get_ref/" + globals.sSettingsLicCode.Substring(0, 20) + "/" + globals.GetUserKey()+ "/" + globals.sSettingsUserCode + "/" + UnityWebRequest.EscapeURL(department) + "?fix=1";
+            url = globals.ServerUrl(globals.sReportingServer) + "/get_ref/" + globals.sSettingsLicCode.Substring(0, 20) + "/" + globals.GetUserKey()+ "/" + globals.sSettingsUserCode + "/" + UnityWebRequest.EscapeURL(department) + "?fix=1";
             
             // The same 20-character prefix is masked before logging so the licence code does not
             // appear in the log.
@@ -1188,7 +1188,7 @@ public class dbUser: MonoBehaviour
                 // rows the server already holds are not resent.
                 jsondata = GetUploadData(iLastView);
 
-                url = globals.sReportingServer + "/upload/" + globals.sSettingsUserCode;
+                url = globals.ServerUrl(globals.sReportingServer) + "/upload/" + globals.sSettingsUserCode;
                 Debug.Log("reporting server:" + url);
 
 

@@ -153,7 +153,7 @@ public class downloader : MonoBehaviour
             txtNetworkError.text = "";
             bUserAbort = false;
             sMediaServerUrl = getMediaServerUrl();
-            sUrl = sMediaServerUrl + sDowloadpath + globals.GetFilename(sFile);
+            sUrl = globals.ServerUrl(sMediaServerUrl + sDowloadpath + globals.GetFilename(sFile));
             if (1 == globals.iDebugMode)
             {
                 txtDebug.text = sUrl;
@@ -255,7 +255,7 @@ public class downloader : MonoBehaviour
                 // only when it differs. Without a local file, only the licence prefix is sent.
                 sHash = "_" + CalculateMD5(fullPath);
             }
-            sUrl = "https://admin.mediahost.example/imgcheck/" + sShortLic + sHash;
+            sUrl = globals.ServerUrl("https://admin.mediahost.example/imgcheck/" + sShortLic + sHash);
             // Masks the licence prefix in the log.
             Debug.Log(sUrl.Replace(sShortLic, "****"));
 

@@ -14,7 +14,7 @@ public class license : MonoBehaviour
     public Text txtLicValid;
 
     //--------------------------------------
-    public string Md5Sum(string strToEncrypt)
+    public static string Md5Sum(string strToEncrypt)
     {
         UTF8Encoding ue = new UTF8Encoding();
         byte[] bytes = ue.GetBytes(strToEncrypt);

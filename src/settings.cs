@@ -493,22 +493,22 @@ public class settings : MonoBehaviour
             goOwnTimes.SetActive(false);
 
         // iRandomSettings bits: 1 = random favourites, 2 = random groups, plus the
-        // settingsearly.enumRandom BodyGroup, Sitting and Standing bits. SettingsChange writes
-        // BodyGroup as the literal 16, so the enum value must stay 16.
+        // Constants.RANDOM_BODY_GROUPS, RANDOM_SITTING and RANDOM_STANDING bits. SettingsChange writes
+        // BodyGroup as the literal 16, so the constant must stay 16.
         if ((globals.iRandomSettings & 1) > 0)
             tglRandomFav.SetIsOnWithoutNotify(true);
 
         if ((globals.iRandomSettings & 2) > 0)
             tglRandomGroups.SetIsOnWithoutNotify(true);
 
-        if ((globals.iRandomSettings & (int)settingsearly.enumRandom.BodyGroup) > 0)
+        if ((globals.iRandomSettings & Constants.RANDOM_BODY_GROUPS) > 0)
             tglBodyGroups.SetIsOnWithoutNotify(true);
 
-        if ((globals.iRandomSettings & (int)settingsearly.enumRandom.Sitting) > 0)
+        if ((globals.iRandomSettings & Constants.RANDOM_SITTING) > 0)
             tglRandomSitting.SetIsOnWithoutNotify(true);
         else
             tglRandomSitting.SetIsOnWithoutNotify(false);
-        if ((globals.iRandomSettings & (int)settingsearly.enumRandom.Standing) > 0)
+        if ((globals.iRandomSettings & Constants.RANDOM_STANDING) > 0)
             tglRandomStanding.SetIsOnWithoutNotify(true);
         else
             tglRandomStanding.SetIsOnWithoutNotify(false);
@@ -977,10 +977,10 @@ public class settings : MonoBehaviour
             globals.iRandomSettings = 16;
 
         if (tglRandomSitting.isOn)
-            globals.iRandomSettings += (int)settingsearly.enumRandom.Sitting;
+            globals.iRandomSettings += Constants.RANDOM_SITTING;
             
         if (tglRandomStanding.isOn)
-            globals.iRandomSettings += (int)settingsearly.enumRandom.Standing;
+            globals.iRandomSettings += Constants.RANDOM_STANDING;
 
         // Rebuilt from zero on every change, so a day turned off drops its bit.
         globals.iSettingsDayMask = 0;

@@ -381,7 +381,7 @@ public class statistics : MonoBehaviour
 
     private void CompanyReportDownload(string sFile)
     {
-        string url = "https://reporting.samplevendor.example/static/" + sFile;
+        string url = globals.ServerUrl("https://reporting.samplevendor.example/static/" + sFile);
 
         UnityEngine.Debug.Log("Company report download started");
 
@@ -547,7 +547,7 @@ public class statistics : MonoBehaviour
 
         globals.bStatCompany = true;
 
-        url = globals.sReportingServerHr + "/report/usercount/" +
+        url = globals.ServerUrl(globals.sReportingServerHr) + "/report/usercount/" +
             globals.sSettingsLicCode.Substring(0,20) +
             "/" + (globals.ToUnixTime(dtBegin)).ToString() + "/" +
             (globals.ToUnixTime(dtEnd)).ToString() + "/" +
@@ -600,7 +600,7 @@ public class statistics : MonoBehaviour
 
         labUsers.text = words[1].ToString();
 
-        url = globals.sReportingServerHr + "/report/excount/" +
+        url = globals.ServerUrl(globals.sReportingServerHr) + "/report/excount/" +
             globals.sSettingsLicCode.Substring(0, 20) +
             "/" + (globals.ToUnixTime(dtBegin)).ToString() + "/" +
             (globals.ToUnixTime(dtEnd)).ToString() + "/"+

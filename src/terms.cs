@@ -13,7 +13,7 @@ public class terms : MonoBehaviour
     /// Чтение данных с реестра
     /// </summary>
     /// <param name="sValue">Имя записи</param>
-    private string GetRegKeyLM(string sValue)
+    public static string GetRegKeyLM(string sValue)
     {
         string sKey = "";
 

@@ -41,7 +41,7 @@ public class upgrade : MonoBehaviour {
 		// dot-separated parts throws here or at the index 2 read below.
 		version=sVersionPartsApp[0]+"_"+sVersionPartsApp[1];
 		platform=globals.GetPlatform();
-		url="https://updates.example/latest/"+version+"_"+platform+".txt";
+		url=globals.ServerUrl("https://updates.example/latest/"+version+"_"+platform+".txt");
 		Debug.Log(url);
 		UnityWebRequest www = UnityWebRequest.Get(url);
 		www.timeout=5;

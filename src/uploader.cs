@@ -68,7 +68,7 @@ public class uploader : MonoBehaviour
                                 List<IMultipartFormSection> aForm = new List<IMultipartFormSection>();
                                 aForm.Add(new MultipartFormFileSection("file", fileBytes, "user2.db", "application/x-binary"));
 
-                                string sReporting = "https://" + globals.sReporting;
+                                string sReporting = globals.ServerUrl("https://" + globals.sReporting);
 
                                 // Create request
                                 using (UnityWebRequest www = UnityWebRequest.Post(sReporting, aForm))

@@ -325,11 +325,11 @@ public class vplayer : MonoBehaviour
         // In iPgmState, bit 0 is mute and bit 1 is subtitles. Update writes the same bits back.
         if((globals.iPgmState & 1) >0)
         {
-            globals.bMute = true;
+            tglMute.isOn = true;
         }
         else
         {
-            globals.bMute = false;
+            tglMute.isOn = false;
         }
         if ((globals.iPgmState & 2) > 0)
         {

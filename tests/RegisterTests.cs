@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The register views through MenuHandler's start-up and state changes, as the scene runs them.
+public class RegisterTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "regtest-" + Guid.NewGuid().ToString("N"));
+    readonly GameObject root;
+    readonly MenuHandler menu;
+    HttpListener server;
+
+    public RegisterTests()
+    {
+        EngineLoop.Reset();
+        Directory.CreateDirectory(dir);
+        Application.persistentDataPath = dir;
+        Application.dataPath = dir + "/app";
+        globals.bDbLoad = 1;
+        globals.bInitReady = true;
+        globals.iProgramState = 0;
+        globals.iProgramStateLast = 0;
+        globals.iRegisterState = 0;
+        globals.iFirstTime = 0;
+        globals.bLicOk = false;
+        globals.sSettingsLicCode = "NOT-A-LICENCE";
+
+        root = new GameObject("Menu");
+        root.SetActive(false);
+        menu = root.AddComponent<MenuHandler>();
+        foreach (var f in typeof(MenuHandler).GetFields())
+            if (f.FieldType == typeof(GameObject)) f.SetValue(menu, Child(root, f.Name));
+            else if (f.FieldType == typeof(Toggle)) f.SetValue(menu, Child(root, f.Name).AddComponent<Toggle>());
+        menu.RegisterD = Register(menu.lrRegister, "RegisterD");
+        menu.RegisterP = Register(menu.lrRegister, "RegisterP");
+    }
+
+    public void Dispose()
+    {
+        server?.Close();
+        globals.sServerUrl = "";
+        EngineLoop.Reset();
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+
+    static register Register(GameObject parent, string name)
+    {
+        var go = Child(parent, name);
+        var r = go.AddComponent<register>();
+        foreach (var f in typeof(register).GetFields())
+        {
+            var view = Child(go, f.Name);
+            view.SetActive(false);
+            f.SetValue(r, view);
+        }
+        return r;
+    }
+
+    static GameObject[] Views(register r) =>
+        new[] { r.goEmail, r.goCode, r.goEula, r.goNoLicense, r.goStandalone, r.goLoading };
+
+    [Fact]
+    public void StateChangeShowsOnlyTheViewOfTheState()
+    {
+        register r = menu.RegisterD;
+        // 0 e-mail, 1 code, 2 EULA, 3 no licence, 4 standalone, 5 departments: Views' order
+        foreach (int state in new[] { 0, 1, 2, 4, 3, 5 })
+        {
+            r.StateChange(state);
+            Assert.Equal(state, globals.iRegisterState);
+            for (int j = 0; j < 6; j++)
+                Assert.Equal(state == j, Views(r)[j].activeSelf);
+        }
+    }
+
+    [Fact]
+    public void CompanyInstallWithoutLicenceStaysOnTheNoLicenceView()
+    {
+        PlayerPrefs.SetString("lictype", "company");
+        root.SetActive(true);
+        EngineLoop.Frame();
+        EngineLoop.Frame();   // MenuHandler enters the register screen and asks for its reset
+
+        Assert.Equal((int)globals.eMainState.eRegister, globals.iProgramState);
+        Assert.True(menu.RegisterD.goNoLicense.activeInHierarchy);
+        Assert.False(menu.RegisterD.goEmail.activeSelf);
+    }
+
+    [Fact]
+    public void DepartmentChangeShowsThePickerThenChangeEmailTheEmailView()
+    {
+        PlayerPrefs.SetString("lictype", "company");
+        root.SetActive(true);
+        EngineLoop.Frame();
+        EngineLoop.Frame();
+        menu.select((int)globals.eMainState.eStatistics);
+        EngineLoop.Frame();
+
+        var st = Child(root, "Statistics");
+        st.SetActive(false);
+        var stats = st.AddComponent<statistics>();
+        stats.Register = menu.RegisterD;
+        stats.changeDepartment();
+        EngineLoop.Frame();
+        Assert.True(menu.lrRegister.activeSelf);
+        Assert.True(menu.RegisterD.goLoading.activeInHierarchy);
+
+        // a department picked: departments goes on to settings, from where the e-mail is changed
+        globals.iProgramState = (int)globals.eMainState.eSettings;
+        EngineLoop.Frame();
+        globals.iProgramStateLast = (int)globals.programState.Settings;
+        globals.iProgramState = (int)globals.programState.Email;
+        EngineLoop.Frame();
+        Assert.True(menu.RegisterD.goEmail.activeInHierarchy);
+        Assert.False(menu.RegisterD.goLoading.activeSelf);
+    }
+
+    [Fact]
+    public void RefusedRenewalOfAnExpiredPersonalLicenceOpensTheEmailView()
+    {
+        var tcp = new TcpListener(IPAddress.Loopback, 0);
+        tcp.Start();
+        int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
+        tcp.Stop();
+        server = new HttpListener();
+        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        server.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    var c = server.GetContext();
+                    byte[] b = Encoding.UTF8.GetBytes("{\"rc\":0,\"paid\":0,\"license\":\"\",\"message\":\"no licence\"}");
+                    c.Response.OutputStream.Write(b, 0, b.Length);
+                    c.Response.Close();
+                }
+            }
+            catch (Exception) { }
+        }) { IsBackground = true }.Start();
+        globals.sServerUrl = "http://127.0.0.1:" + port;
+
+        PlayerPrefs.SetString("lictype", "personal");
+        root.SetActive(true);
+        EngineLoop.Frame();
+        Assert.True(menu.lrLanguage.activeSelf);   // MenuHandler leaves the state as it was
+        Assert.True(EngineLoop.RunUntil(() =>
+        {
+            Thread.Sleep(5);
+            return menu.lrRegister.activeSelf && menu.RegisterD.goEmail.activeInHierarchy;
+        }, 60));
+        Assert.False(globals.bLicOk);
+        Assert.Equal("NOT-A-LICENCE", globals.sSettingsLicCode);
+    }
+}
