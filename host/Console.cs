@@ -4,8 +4,9 @@
 //   set <path> <value>                     toggle on/off, field text (then end of edit), slider value
 //   click <path>                           a pointer press and click on the object
 //   call <path> <Component>.<Method> [args]  a public handler, as a UI event calls it
-//   point <path>                           the pointer over the object, pressed for one frame
-// Each of set, click, call and point is followed by 0.1 s of frames.
+//   point <path> [right]                   the pointer over the object, pressed for one frame (left button unless right)
+//   copy <path>                            a field's text to the clipboard, as select all and Ctrl+C
+// Each of set, click, call, point and copy is followed by 0.1 s of frames.
 //   wait <seconds>                         frames for that much simulated time
 //   quit
 using System.Globalization;
@@ -54,7 +55,8 @@ public static class HostConsole
             case "set": Set(go, arg); break;
             case "click": Click(go); break;
             case "call": r = Call(go, arg); break;
-            case "point": Input.pointerTarget = go; Input.pointerDown = true; break;
+            case "point": Input.pointerTarget = go; Input.pointerDown = true; Input.pointerButton = arg == "right" ? 1 : 0; break;
+            case "copy": GUIUtility.systemCopyBuffer = go.GetComponent<TMP_InputField>().text; break;
             default: return "error: unknown command " + w[0] + "\n";
         }
         EngineLoop.Run(0.1f);
@@ -100,7 +102,7 @@ public static class HostConsole
         return sb.ToString();
     }
 
-    // what an object shows: texts, toggles, fields, sliders, sprites, buttons
+    // what an object shows: texts, toggles, fields, sliders, sprites, buttons, sounds playing, bar heights
     static string Describe(GameObject go)
     {
         var d = new StringBuilder();
@@ -110,12 +112,15 @@ public static class HostConsole
                 case TMP_Text x when x.text != "": d.Append(" \"" + x.text.Replace("\n", "\\n") + "\""); break;
                 case Text x when x.text != "": d.Append(" \"" + x.text.Replace("\n", "\\n") + "\""); break;
                 case Toggle x: d.Append(x.isOn ? " [on]" : " [off]").Append(x.interactable ? "" : " disabled"); break;
-                case Button x: d.Append(" button").Append(x.interactable ? "" : " disabled"); break;
+                case Button x: d.Append(" button").Append(x.interactable && x.enabled ? "" : " disabled"); break;
                 case TMP_InputField x: d.Append(" field \"" + x.text + "\"").Append(x.interactable ? "" : " disabled"); break;
                 case InputField x: d.Append(" field \"" + x.text + "\"").Append(x.interactable ? "" : " disabled"); break;
                 case Slider x: d.Append(" slider " + x.value.ToString(CultureInfo.InvariantCulture)); break;
                 case Image x when x.sprite: d.Append(" sprite " + x.sprite.name); break;
+                case AudioSource x when x.isPlaying: d.Append(" playing"); break;
             }
+        // a chart bar's height is its scale
+        if (go.transform.localScale.y != 1) d.Append(" height " + go.transform.localScale.y.ToString(CultureInfo.InvariantCulture));
         return d.ToString();
     }
 

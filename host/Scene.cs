@@ -35,7 +35,7 @@ public static class Scene
         O("Db", typeof(favourites));
         Db("Db/Srt", typeof(dbSrt), data + "/srt.db", "Db/srt");
         Db("Db/Company", typeof(dbCompany), data + "/company.db", "Db/company");
-        Db("Db/Test", typeof(dbtest), data + "/dbtest.db", "Db/user");   // the self-test wipes its tables
+        Db("Db/Test", typeof(dbtest), data + "/dbtest.db", "");   // a scratch file: the self-test makes and wipes its tables
 
         // the body figure of the settings screen: a 3D object the camera's ray hits
         var body = C<clicktest2>("Body");
@@ -48,6 +48,7 @@ public static class Scene
 
         var menu = C<MenuHandler>("Canvas");
         O("Canvas", typeof(Canvas), typeof(fps), typeof(UIBlurOverlay));
+        C<UIBlurOverlay>("Canvas").blurMaterial = new Material();
         Off("Canvas/Templates");
         O("Canvas/Bg", typeof(Image), typeof(BackgroundSwitcher));
         C<gui_bg>("Canvas/Bg").goBg = O("Canvas/Bg");
@@ -75,6 +76,12 @@ public static class Scene
         }
         Group("Canvas/MenuMain/Tabs", tabs.Select(t => t.Item1).ToArray());
         Check("Canvas/MenuMain/tglHelp", _ => menu.HelpSelect());
+        // the menu's translator names the tabs (_MENU_PROGRAMS ...); its other slots stay empty
+        var tr = O("Canvas/MenuMain").GetComponent<translator_generic>();
+        var menuTabs = new[] { "tglPrograms", "tglTiming", "tglStatistics", "tglSettings", "tglHelp" };
+        for (int n = 1; n <= 16; n++)
+            if (n > menuTabs.Length) unset.Add((tr, "txtText" + n));
+            else { Set(tr, "txtText" + n, C<TextMeshProUGUI>("Canvas/MenuMain/" + menuTabs[n - 1] + "/txt")); Set(tr, "key" + n, "_MENU_" + menuTabs[n - 1].Substring(3).ToUpper()); }
         Click("Canvas/MenuMain/btnExit", dlg.Show);
         var up = C<upgrade>("App");
         up.goUpdateIcon = Off("Canvas/MenuMain/goUpdateAvailable");
@@ -172,7 +179,7 @@ public static class Scene
         Click("Canvas/lrSettings/goDeleteAccount/btnDelete", set.DeleteAccount);
         Click("Canvas/lrSettings/goDeleteAccount/btnCancel", set.DeleteAccountCancel);
         for (int n = 1; n <= 15; n++) { int k = n; Click("Canvas/lrSettings/btnLanguage" + k, () => set.SelectLanguage2(k)); }
-        Edited("Canvas/lrSettings/txtLic", _ => set.LicValidate());
+        Edited("Canvas/lrSettings/txtLic", _ => { set.LicValidate(); lic.ValidateSettings(); });
         // the label shares its name with the field of the own interval
         O("Canvas/lrSettings").GetComponent<translator_settings>().txtTimingOwn = C<TextMeshProUGUI>("Canvas/lrSettings/tglTimingOwn/labTimingOwn");
 
@@ -228,20 +235,27 @@ public static class Scene
         fx.TemplateExName = C<TextMeshProUGUI>("Canvas/Templates/Favourite/ExName");
         fx.exImg = C<Image>("Canvas/Templates/Favourite/ExImage");
         fx.Parent = O(fav + "/Exercises/List").transform;
-        var rx = C<DialogFavouritelistNew>(fav + "/Receive");
-        Click(fav + "/Receive/btnShow", rx.btnClickShow);
-        Off(fav + "/Receive/goDialog");
-        Click(fav + "/Receive/goDialog/btnClose", rx.btnClickClose);
-        Click(fav + "/Receive/goDialog/btnPaste", rx.btnCodeAddClick);
-        C<mouse_paste>(fav + "/Receive/goDialog/txtCode").txtField = C<TMP_InputField>(fav + "/Receive/goDialog/txtCode");
-        Edited(fav + "/Receive/goDialog/txtCode", _ => rx.CodeEditEnd());
-        Click(fav + "/Receive/goDialog/goButtons/btnNew", rx.btnClickNew);
-        Click(fav + "/Receive/goDialog/goButtons/AddButton", rx.btnClickAdd);
-        var share = C<FavouriteListShare>(fav + "/Share");
-        Click(fav + "/Share/btnShow", share.ShowDialog);
-        Off(fav + "/Share/goDialog");
-        Click(fav + "/Share/goDialog/btnClose", share.CloseDialog);
-        fl.txtFavouriteCode = C<TMP_InputField>(fav + "/Share/goDialog/txtFavouriteCode");
+        // the receive and share dialogs lie over the screens, as DialogConfirm does; each closes itself on a screen change
+        var rx = C<DialogFavouritelistNew>("Canvas/Receive");
+        Click(fav + "/btnReceive", rx.btnClickShow);
+        Off("Canvas/Receive/goDialog");
+        Click("Canvas/Receive/goDialog/btnClose", rx.btnClickClose);
+        Click("Canvas/Receive/goDialog/btnPaste", rx.btnCodeAddClick);
+        var mp = C<mouse_paste>("Canvas/Receive/goDialog/txtCode");
+        mp.txtField = C<TMP_InputField>("Canvas/Receive/goDialog/txtCode");
+        var hover = C<EventTrigger>("Canvas/Receive/goDialog/txtCode");
+        hover.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter });
+        hover.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerExit });
+        hover.triggers[0].callback.AddListener(_ => mp.OnEnter());
+        hover.triggers[1].callback.AddListener(_ => mp.OnLeave());
+        Edited("Canvas/Receive/goDialog/txtCode", _ => rx.CodeEditEnd());
+        Click("Canvas/Receive/goDialog/goButtons/btnNew", rx.btnClickNew);
+        Click("Canvas/Receive/goDialog/goButtons/AddButton", rx.btnClickAdd);
+        var share = C<FavouriteListShare>("Canvas/Share");
+        Click(fav + "/btnShare", share.ShowDialog);
+        Off("Canvas/Share/goDialog");
+        Click("Canvas/Share/goDialog/btnClose", share.CloseDialog);
+        fl.txtFavouriteCode = C<TMP_InputField>("Canvas/Share/goDialog/txtFavouriteCode");
         var confirm = C<DialogConfirm>("Canvas/DialogConfirm");
         Click("Canvas/DialogConfirm/goDialog/btnConfirm", confirm.ConfirmClick);
         Click("Canvas/DialogConfirm/goDialog/btnCancel", confirm.CancelClick);
@@ -273,7 +287,9 @@ public static class Scene
         for (int n = 10; n <= 60; n += 10) { int k = n; Click("Canvas/lrTiming/Postpone/btnDelay" + k, () => tm.DelayMin(k)); }
         Click("Canvas/lrTiming/Postpone/btnDelayHour", tm.DelayHour);
         Click("Canvas/lrTiming/btnSkip", tm.SkipNow);
-        var tip = C<Tooltip>("Canvas/lrTiming/Tooltip");
+        // the tooltip sits over every screen, so its Start (which hides it) runs at load, not at its first show
+        var tip = C<Tooltip>("Canvas/Tooltip");
+        tip.txtKey = "_MOVE_REMINDER";
         Click("Canvas/lrTiming/btnInfo", tip.TooltipShow);
 
         // statistics screen: chart page and goals page
@@ -296,7 +312,7 @@ public static class Scene
         Group("Canvas/lrStatistics/Hr", "tglHrPersonal", "tglHrCompany", "tglHrDepartment");
         Check("Canvas/lrStatistics/tglHrPersonal", on => { if (on) st.GetPersonalReport(); });
         Check("Canvas/lrStatistics/tglHrCompany", on => { if (on) st.SelectCompanyUsage(); });
-        Check("Canvas/lrStatistics/tglHrDepartment", on => { if (on) st.DepartmentClick(); });
+        Check("Canvas/lrStatistics/tglHrDepartment", on => { if (on) st.GetCompanyReport(); });   // the picker first while no search department is set
         Click("Canvas/lrStatistics/btnSearch", st.SearchClick);
         Click("Canvas/lrStatistics/goChangeDepartment", st.changeDepartment);
         Click("Canvas/lrStatistics/ChangeDepartment", st.changeDepartmentSearch);
@@ -309,6 +325,8 @@ public static class Scene
 
         // help layer: it reads which page of each screen is showing
         O("Canvas/lrHelp", typeof(gui_help), typeof(translator_help));
+        // the help text in each layout gui_help chooses between
+        foreach (var (l, t) in new[] { ("goDesktop", "txtHelp"), ("goLandscape", "txtHelpLandscape"), ("goPortrait", "txtHelpPortrait") }) O("Canvas/lrHelp/" + l + "/" + t);
         var hp = C<help>("Canvas/lrHelp");
         hp.goLanguage = O("Canvas/lrLanguage");
         hp.goPrograms = O("Canvas/lrPrograms/goGroups");
@@ -325,10 +343,15 @@ public static class Scene
         foreach (var f in typeof(help).GetFields().Where(f => f.Name.StartsWith("sKey")))
             f.SetValue(hp, "_HELP" + System.Text.RegularExpressions.Regex.Replace(f.Name.Substring(4), "([A-Z])", "_$1").ToUpper());
         Click("Canvas/lrHelp/goPrev", hp.PrevClick);
+        // each screen's help overlay; programs and statistics have a second one for their second tab
+        foreach (var (l, t) in new[] { ("lrPrograms", "tglTabFavourites"), ("lrStatistics", "tglTabGoals"), ("lrSettings", null), ("lrTiming", null) })
+            if (t == null) unset.Add((C<ShowHelp>("Canvas/" + l), "tglEnable1"));
+            else C<ShowHelp>("Canvas/" + l).tglEnable1 = C<Toggle>("Canvas/" + l + "/" + t);
         Click("Canvas/lrHelp/goNext", hp.NextClick);
 
         // player: controls in three layouts, the end screen with goal progress and replay
         O("Canvas/lrPlayer", typeof(gui_player), typeof(translator_player), typeof(exiconhandler), typeof(exinstructions));
+        Off("Canvas/lrPlayer/goFadeExitButton");   // gui_player shows it
         unset.Add((O("Canvas/lrPlayer").GetComponent<exinstructions>(), "labNumber"));
         foreach (var s in new[] { "", "Big", "P" })
         {
@@ -351,10 +374,15 @@ public static class Scene
         Click("Canvas/lrPlayer/imgEndButtons/PlayMore/btnRight", more.Right);
         Click("Canvas/lrPlayer/imgEndButtons/PlayMore/btnPlay", more.Play, vp.exPlayClickMany);
         O("Canvas/lrPlayer/imgEndButtons/Goal", typeof(GoalProgress));
-        C<ProgressBar>("Canvas/lrPlayer/imgEndButtons/Goal").MySlider = C<Slider>("Canvas/lrPlayer/imgEndButtons/Goal/ProgressSlider");
+        // the progress block, hidden while no goal is set; the animation at 100 % a picture
+        C<ProgressBar>("Canvas/lrPlayer/imgEndButtons/Goal").MySlider = C<Slider>("Canvas/lrPlayer/imgEndButtons/Goal/GoProgress/ProgressSlider");
+        foreach (var n in new[] { "labGoal", "labGoalBig", "labGoalPercentage" }) O("Canvas/lrPlayer/imgEndButtons/Goal/GoProgress/" + n, typeof(TextMeshProUGUI));
+        C<Image>("Canvas/lrPlayer/imgEndButtons/Goal/goAnimation").sprite = (Sprite)Value(null, typeof(Sprite), "goalAnimation");
         C<CustomEndImage>("Canvas/lrPlayer/imgEndButtons/EndImage");
         C<subButtonChanger>("Canvas/lrPlayer/tglMute").toggle = C<Toggle>("Canvas/lrPlayer/tglMute");
         Click("Canvas/lrPlayer/goError/btnBack", vp.BackClick);
+        // the downloader's error line is shown in the player's error panel
+        C<downloader>("App").txtNetworkError = C<TextMeshProUGUI>("Canvas/lrPlayer/goError/txtNetworkError");
         O("Canvas/lrPlayer").GetComponent<translator_player>().tglFavourites = C<Toggle>("Canvas/lrPlayer/tglFavourite");
 
         // messages, popups and small widgets
@@ -374,9 +402,18 @@ public static class Scene
         Click("Canvas/lrSettings/Info/Arrows/btnRight", fa.RightArrowClick);
         Edited("Canvas/lrSettings/Info/Arrows/txtField", _ => fa.OnChange());
         O("Canvas/lrSettings/Info/tglButton", typeof(Toggle), typeof(buttonTextChanger));
+        // the own-interval widget: its toggle, translated and mirrored, enables the arrows' field
+        var gto = O("Canvas/lrSettings/Info").GetComponent<translator_generic_old>();
+        gto.txtText1 = C<Text>("Canvas/lrSettings/Info/tglSource/txtSource");
+        gto.key1 = "_CUSTOMISE";
+        for (int n = 2; n <= 5; n++) unset.Add((gto, "txtText" + n));
+        O("Canvas/lrSettings/Info").GetComponent<toggleEnabler>().txtInput = C<TMP_InputField>("Canvas/lrSettings/Info/Arrows/txtField");
 
         Fill();
         Labels();
+        // the flags are pictures
+        var flags = O("Canvas/MenuMain").GetComponent<FlagIcon>();
+        foreach (var f in typeof(FlagIcon).GetFields()) ((GameObject)f.GetValue(flags)).AddComponent<Image>().sprite = (Sprite)Value(flags, typeof(Sprite), f.Name);
         // after Fill: the screens' own controls exist now
         foreach (var f in typeof(settings).GetFields())
             if (f.GetValue(set) is Toggle t) t.onValueChanged.AddListener(_ => set.SettingsChange());

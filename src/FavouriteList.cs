@@ -390,12 +390,20 @@ public class FavouriteList : MonoBehaviour
         UpdateDeleteButtonState();
 
         // This follows selection changes made elsewhere, such as clicking a list item, and
-        // refreshes the name field once per change.
+        // refreshes the name field and label once per change.
         if (iFavCodeSelected != globals.iSelectedFavouriteId)
         {
             Debug.Log("iFavCodeSelected changed old:" + iFavCodeSelected + " new:" + globals.iSelectedFavouriteId);
             iFavCodeSelected = globals.iSelectedFavouriteId;
             txtFavouriteName.text = GetFavouriteName();
+            labFavouriteName.text = txtFavouriteName.text;
+        }
+
+        // The share dialog shows the current favourites as a code, for copying.
+        if (iFavouritechange != globals.iFavouritechange)
+        {
+            iFavouritechange = globals.iFavouritechange;
+            txtFavouriteCode.text = objFavourites.GenerateCodeFromFavourites();
         }
 
 

@@ -52,7 +52,7 @@ public class FileDownloadWithProgress : MonoBehaviour
 
                         // Update progress bar
                         Debug.Log(string.Format("FileDownloadWithProgress-Download progress: {0:P1}", (float)totalRead / totalBytes));
-                        globals.iDownloadProgress=(int)((float)totalRead / totalBytes);
+                        globals.iDownloadProgress=(int)((float)totalRead * 100 / totalBytes);
                     }
                 }
             }

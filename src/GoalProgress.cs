@@ -200,7 +200,7 @@ public class GoalProgress : MonoBehaviour
         var (fromUnix, toUnix) = TimeRanges.GetRangeUnixSeconds(globals.iGoal);
 
         // Count [from <= d <= to]
-        int played = db.QueryCount(fromUnix, toUnix);
+        int played = db.QueryCount(fromUnix, toUnix + 1);
 
         // Goal target
         int needed;

@@ -157,9 +157,9 @@ public class HttpClientRequest : IDisposable
                     httpClient.GetAsync(this.url, HttpCompletionOption.ResponseHeadersRead) : httpClient.PostAsync(this.url, this.postContent);
 
                 yield return new WaitUntil(() => requestTask.IsCompleted);
-                if (requestTask.IsFaulted)
+                if (requestTask.IsFaulted || requestTask.IsCanceled)   // the timeout cancels
                 {
-                    this.error = requestTask.Exception.GetBaseException().Message;
+                    this.error = requestTask.Exception?.GetBaseException().Message ?? "Request timeout";
                     this.result = UnityWebRequest.Result.ConnectionError;
                     continue;
                 }

@@ -274,8 +274,8 @@ public class MenuHandler : MonoBehaviour
             if (1 == globals.iFirstTime)
             {
                 globals.sSettingsLicCode = "";
-                PlayerPrefs.DeleteAll();
-                PlayerPrefs.Save();
+                // also reloads the globals read from them, so no later save writes them back
+                dbUser.Instance.ClearPlayerPrefs();
             }
 
             sPkgLic = globals.GetPkgLic();  //pkg.lic 

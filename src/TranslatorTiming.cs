@@ -36,5 +36,6 @@ public class translatorTiming : MonoBehaviour
         txtPostbone30.text = "30 " + parser.Txt("_SKIP_MIN");
         txtPostbone40.text = "40 " + parser.Txt("_SKIP_MIN");
         txtPostbone50.text = "50 " + parser.Txt("_SKIP_MIN");
+        txtPostbone60.text = "60 " + parser.Txt("_SKIP_MIN");
     }
 }

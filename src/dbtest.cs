@@ -18,6 +18,7 @@ public class dbtest : MonoBehaviour
 		GameObject userGO = new GameObject("dbuser_test_go");
 		dbUser dbUserComponent = userGO.AddComponent<dbUser>();
 		dbUserComponent.dbManager = dbManager;
+		dbUserComponent.objFavourites = userGO.AddComponent<favourites>();
 		return dbUserComponent;
 	}
 
@@ -77,11 +78,12 @@ public class dbtest : MonoBehaviour
 			CleanupDatabase();
 
 			string[] expectedCodes = {
-					"[[_FAVOURIVE_LIST_DEFAULT_1]]",
-					"[[_FAVOURIVE_LIST_DEFAULT_2]]",
-					"[[_FAVOURIVE_LIST_DEFAULT_4]]",
-					"[[_FAVOURIVE_LIST_DEFAULT_3]]",
-					"[[_FAVOURIVE_LIST_DEFAULT_5]]"
+					"[[_FAVOURITE_LIST_DEFAULT_1]]",
+					"[[_FAVOURITE_LIST_DEFAULT_2]]",
+					"[[_FAVOURITE_LIST_DEFAULT_4]]",
+					"[[_FAVOURITE_LIST_DEFAULT_3]]",
+					"[[_FAVOURITE_LIST_DEFAULT_5]]",
+					"[[_FAVOURITE_LIST_DEFAULT_6]]"
 			};
 
 			// Create instance and test
@@ -95,7 +97,7 @@ public class dbtest : MonoBehaviour
 			// Verify results
 			var result = dbManager.QueryGeneric("SELECT name FROM fav_codes ORDER BY name");
 
-			// Five defaults are expected; order is not checked, only presence by name.
+			// Six defaults are expected; order is not checked, only presence by name.
 			if (result.rows.Count != expectedCodes.Length)
 			{
 				Debug.LogError($"Expected {expectedCodes.Length} codes, got {result.rows.Count}");
@@ -145,14 +147,14 @@ public class dbtest : MonoBehaviour
 							 System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 							 .Invoke(dbUserComponent, null);
 
-			// Verify only defaults were added
+			// Verify defaults + empty migrated list added
 			var codeCount = dbManager.QueryGeneric("SELECT COUNT(*) as count FROM fav_codes");
 			int count = Convert.ToInt32(codeCount.rows[0]["count"]);
 
-			// An empty favourites string must migrate nothing, leaving just the five defaults.
-			if (count != 5)
+			// An empty favourites string still becomes an empty migrated list beside the six defaults.
+			if (count != 7)
 			{
-				Debug.LogError($"Expected 5 default codes, got {count}");
+				Debug.LogError($"Expected 7 codes (6 defaults + 1 empty migrated), got {count}");
 				return false;
 			}
 
@@ -195,17 +197,17 @@ public class dbtest : MonoBehaviour
 
 			// Three favourites in one string become a single migrated code, not one code per
 			// video.
-			if (count != 6) // 5 defaults + 1 migrated
+			if (count != 7) // 6 defaults + 1 migrated
 			{
-				Debug.LogError($"Expected 6 codes (5 defaults + 1 migrated), got {count}");
+				Debug.LogError($"Expected 7 codes (6 defaults + 1 migrated), got {count}");
 				return false;
 			}
 
 			// Verify migrated code exists
-			var migratedCode = dbManager.QueryGeneric("SELECT name FROM fav_codes WHERE name = 'Suosikkilista 1'");
+			var migratedCode = dbManager.QueryGeneric("SELECT name FROM fav_codes WHERE name = '[[_FAVOURITE_LIST_DEFAULT_0]]'");
 			if (migratedCode.rows.Count != 1)
 			{
-				Debug.LogError($"Should create 'Suosikkilista 1' entry");
+				Debug.LogError($"Should create '[[_FAVOURITE_LIST_DEFAULT_0]]' entry");
 				return false;
 			}
 

@@ -381,14 +381,15 @@ public static class globals
         iRandomNext = 0;
     }
 
-    // next id of the pool; offline only downloaded ones; 0 when none
+    // next id of the pool, not the one now playing unless it is the only one; offline only
+    // downloaded ones; 0 when none
     public static int GetRandomVideo()
     {
         bool bOffline = ServiceConnectionManager.Instance != null && !ServiceConnectionManager.Instance.IsServiceAvailable;
         for (int n = 0; n < iRandomPoolSize; n++)
         {
             int iEx = iRandomPool[iRandomNext++ % iRandomPoolSize];
-            if (!bOffline || DownloadCheck(iEx)) return iEx;
+            if ((iEx != iCurrentVideo || 1 == iRandomPoolSize) && (!bOffline || DownloadCheck(iEx))) return iEx;
         }
         return 0;
     }

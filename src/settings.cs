@@ -402,6 +402,10 @@ public class settings : MonoBehaviour
         else
         {
             tglBgCustom.SetIsOnWithoutNotify(true);
+            // the custom index lives only in globals: a change raised while a dark-mode toggle is
+            // still on from before would store 0 over it
+            tglDarkmodeOff.SetIsOnWithoutNotify(false);
+            tglDarkmodeOn.SetIsOnWithoutNotify(false);
         }
 
         if ((int)globals.videoSystem.EnumQualityHigh == globals.iQuality)

@@ -19,18 +19,19 @@ static class AppRun
 
     static string sServer;
 
+    /// <summary>The checkout this file was built from (builds may go elsewhere with --artifacts-path).</summary>
+    public static string Checkout([CallerFilePath] string f = "") => Path.GetDirectoryName(Path.GetDirectoryName(f));
+
     /// <summary>The stand-in server, started once for all tests, with its data folder from the checkout.</summary>
     public static string Server()
     {
         if (sServer != null) return sServer;
-        string dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "stubs", "Server", "data"))) dir = Path.GetDirectoryName(dir);
-        int port = new StandInServer().Start(0, Path.Combine(dir, "stubs", "Server", "data"), NewDir());
+        int port = new StandInServer().Start(0, Path.Combine(Checkout(), "stubs", "Server", "data"), NewDir());
         return sServer = "http://127.0.0.1:" + port;
     }
 
     /// <summary>A closed port on this machine, so every request is refused at once.</summary>
-    static string Closed()
+    public static string Closed()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();

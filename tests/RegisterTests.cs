@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,7 +11,6 @@ public class RegisterTests : IDisposable
     readonly string dir = Path.Combine(Path.GetTempPath(), "regtest-" + Guid.NewGuid().ToString("N"));
     readonly GameObject root;
     readonly MenuHandler menu;
-    HttpListener server;
 
     public RegisterTests()
     {
@@ -43,7 +39,6 @@ public class RegisterTests : IDisposable
 
     public void Dispose()
     {
-        server?.Close();
         globals.sServerUrl = "";
         EngineLoop.Reset();
     }
@@ -130,28 +125,7 @@ public class RegisterTests : IDisposable
     [Fact]
     public void RefusedRenewalOfAnExpiredPersonalLicenceOpensTheEmailView()
     {
-        var tcp = new TcpListener(IPAddress.Loopback, 0);
-        tcp.Start();
-        int port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-        tcp.Stop();
-        server = new HttpListener();
-        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        server.Start();
-        new Thread(() =>
-        {
-            try
-            {
-                while (true)
-                {
-                    var c = server.GetContext();
-                    byte[] b = Encoding.UTF8.GetBytes("{\"rc\":0,\"paid\":0,\"license\":\"\",\"message\":\"no licence\"}");
-                    c.Response.OutputStream.Write(b, 0, b.Length);
-                    c.Response.Close();
-                }
-            }
-            catch (Exception) { }
-        }) { IsBackground = true }.Start();
-        globals.sServerUrl = "http://127.0.0.1:" + port;
+        globals.sServerUrl = AppRun.Server();   // the stand-in refuses the renewal
 
         PlayerPrefs.SetString("lictype", "personal");
         root.SetActive(true);

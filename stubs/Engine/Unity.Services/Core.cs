@@ -1,6 +1,7 @@
-// Stand-in for Unity Gaming Services core: initialisation completes at once, nothing is contacted.
+// Stand-in for Unity Gaming Services core: initialisation completes at once and is logged with its environment, nothing is contacted.
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using UnityEngine;
 
 namespace Unity.Services.Core
 {
@@ -11,7 +12,11 @@ namespace Unity.Services.Core
 
 	public static class UnityServices
 	{
-		public static Task InitializeAsync(InitializationOptions options) => Task.CompletedTask;
+		public static Task InitializeAsync(InitializationOptions options)
+		{
+			Debug.Log("UnityServices: initialized, environment " + options.values["environment-name"]);
+			return Task.CompletedTask;
+		}
 	}
 }
 

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: UnityEngine.EventSystems (UIBehaviour, EventSystem, pointer data, handler interfaces).
+// Stand-in for the Unity engine: UnityEngine.EventSystems (UIBehaviour, EventSystem, pointer data, handler interfaces, EventTrigger).
+using System.Collections.Generic;
 namespace UnityEngine.EventSystems
 {
 	public abstract class UIBehaviour : MonoBehaviour
@@ -16,11 +17,16 @@ namespace UnityEngine.EventSystems
 	public interface IDragHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
 	public interface IScrollHandler { void OnScroll(PointerEventData eventData); }
+	public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
+	public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
 
-	public class PointerEventData
+	public class BaseEventData { }
+
+	public class PointerEventData : BaseEventData
 	{
 		public PointerEventData(EventSystem eventSystem) { }
 		public GameObject pointerPress { get; set; }
+		public Vector2 scrollDelta { get; set; }
 	}
 
 	/// <summary>The enabled one is current; it keeps the selected object.</summary>
@@ -34,5 +40,17 @@ namespace UnityEngine.EventSystems
 		public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 	}
 
-	public class EventTrigger : MonoBehaviour { }
+	public enum EventTriggerType { PointerEnter = 0, PointerExit = 1 }
+
+	/// <summary>Calls the entries of the pointer event that reached it.</summary>
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+	{
+		public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+		public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+		public List<Entry> triggers = new List<Entry>();
+
+		void Send(EventTriggerType id, BaseEventData e) { foreach (var t in triggers) if (t.eventID == id) t.callback.Invoke(e); }
+		public void OnPointerEnter(PointerEventData eventData) => Send(EventTriggerType.PointerEnter, eventData);
+		public void OnPointerExit(PointerEventData eventData) => Send(EventTriggerType.PointerExit, eventData);
+	}
 }

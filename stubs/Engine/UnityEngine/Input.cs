@@ -5,18 +5,30 @@ namespace UnityEngine
 {
 	public static class Input
 	{
-		/// <summary>GameObject the console's pointer is over, or null.</summary>
-		public static GameObject pointerTarget { get; set; }
+		static GameObject target;
+		/// <summary>GameObject the console's pointer is over, or null; moving it sends pointer exit and enter.</summary>
+		public static GameObject pointerTarget
+		{
+			get => target;
+			set
+			{
+				if (value == target) return;
+				if (target) foreach (var h in target.GetComponents<EventSystems.IPointerExitHandler>()) h.OnPointerExit(null);
+				target = value;
+				if (value) foreach (var h in value.GetComponents<EventSystems.IPointerEnterHandler>()) h.OnPointerEnter(null);
+			}
+		}
 		/// <summary>Pressed this frame; EngineLoop clears it after the frame.</summary>
 		public static bool pointerDown { get; set; }
+		/// <summary>The pressed button: 0 left, 1 right.</summary>
+		public static int pointerButton { get; set; }
 		public static Vector3 mousePosition { get; set; }
 
-		// the console's pointer is the left button
-		public static bool GetMouseButton(int button) => button == 0 && pointerDown;
-		public static bool GetMouseButtonDown(int button) => button == 0 && pointerDown;
+		public static bool GetMouseButton(int button) => button == pointerButton && pointerDown;
+		public static bool GetMouseButtonDown(int button) => button == pointerButton && pointerDown;
 
 		internal static void EndFrame() => pointerDown = false;
-		internal static void Reset() { pointerTarget = null; pointerDown = false; mousePosition = Vector3.zero; }
+		internal static void Reset() { target = null; pointerDown = false; pointerButton = 0; mousePosition = Vector3.zero; }
 	}
 
 	public struct Ray

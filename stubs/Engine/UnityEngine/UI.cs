@@ -198,7 +198,8 @@ namespace UnityEngine.UI
 		public void OnBeginDrag(PointerEventData eventData) { }
 		public void OnDrag(PointerEventData eventData) { }
 		public void OnEndDrag(PointerEventData eventData) { }
-		public void OnScroll(PointerEventData data) { }
+		// a wheel notch up moves the view up a tenth of the content
+		public void OnScroll(PointerEventData data) => verticalNormalizedPosition = Mathf.Clamp01(verticalNormalizedPosition + data.scrollDelta.y / 10);
 	}
 
 	public class HorizontalLayoutGroup : UIBehaviour
