@@ -14,6 +14,7 @@ public static class Scene
     static GameObject root;
     // fields a saved scene leaves empty, where the script reads "unassigned" as a choice
     static readonly HashSet<(Component, string)> unset = new();
+    static readonly Dictionary<Component, Transform> home = new();
 
     /// <summary>Builds and activates the scene; returns its root, whose children the console's paths name.</summary>
     public static GameObject Build()
@@ -21,6 +22,7 @@ public static class Scene
         EngineLoop.Start();
         Application.version = "4.3.0";   // the player's version, as Player Settings give it
         unset.Clear();
+        home.Clear();
         root = new GameObject("Main");
         root.SetActive(false);
         string data = Application.persistentDataPath;
@@ -60,7 +62,10 @@ public static class Scene
         foreach (var m in new[] { "MenuPlayer", "MenuPlayerBig", "MenuPlayerP", "goTermsExpired" }) O("Canvas/" + m);
 
         var set = C<settings>("Canvas/lrSettings");
-        var vp = C<vplayer>("Canvas/lrPlayer");
+        // InitVideo starts its coroutine before MenuHandler shows lrPlayer, so the player script sits
+        // on an object that stays active; its controls are on lrPlayer
+        var vp = C<vplayer>("Canvas/Player");
+        home[vp] = O("Canvas/lrPlayer").transform;
         var dlg = C<dialog>("Canvas/Dialog");
         C<translator_dialog>("Canvas/Dialog");
 
@@ -565,11 +570,12 @@ public static class Scene
     // that descendant, else a new child
     static GameObject Child(Component c, string name)
     {
-        var found = Seek(c.transform, name);
+        var at = home.TryGetValue(c, out var h) ? h : c.transform;
+        var found = Seek(at, name);
         if (found) return found.gameObject;
         var go = new GameObject(name);
-        go.transform.SetParent(c.transform, false);
-        if (c.transform is RectTransform) go.AddComponent<RectTransform>();
+        go.transform.SetParent(at, false);
+        if (at is RectTransform) go.AddComponent<RectTransform>();
         return go;
     }
 }

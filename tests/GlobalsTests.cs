@@ -3,6 +3,9 @@ using Xunit;
 // globals: licence refusals, catalogue, random pool, Unix time, the -server setting.
 public class GlobalsTests : IDisposable
 {
+    // no scene left over from another test (its service check would count as offline)
+    public GlobalsTests() => UnityEngine.EngineLoop.Reset();
+
     public void Dispose()
     {
         globals.sServerUrl = "";

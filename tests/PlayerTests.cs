@@ -20,7 +20,7 @@ public class PlayerTests
     static void Click(string path) => Get<Button>(path).onClick.Invoke();
     // a tile of group 1: 101, 102, 103, 104
     static void Play(int i) => ProgramsTests.Tiles()[i].GetComponent<Button>().onClick.Invoke();
-    static vplayer Vp => Get<vplayer>("Canvas/lrPlayer");
+    static vplayer Vp => Get<vplayer>("Canvas/Player");
     static VideoPlayer Player => Vp.player;
 
     // the views logged, as the uploader sends them
@@ -50,8 +50,6 @@ public class PlayerTests
         Assert.Equal("Sit up straight with your feet on the floor.", Vp.txtSrt.text);
         Assert.InRange(Player.time, 1, 1.1);
         Assert.Equal(new[] { 101 }, Views(dir));
-        // views count from the next whole second on
-        Thread.Sleep(1000);
 
         Assert.True(EngineLoop.RunUntil(() => Vp.imgEndButtons.activeInHierarchy, 10));
         EngineLoop.Run(2);

@@ -19,7 +19,7 @@ public class StatisticsTests : IDisposable
     {
         root = AppRun.Start(AppRun.NewDir(), bServer);
         EngineLoop.RunUntil(() => globals.bDbLoad > 0, 5);
-        EngineLoop.Run(0.2f);
+        EngineLoop.Run(3.5f);   // past the downloader's start-up media check, which wipes media on a fresh install
         foreach (int d in iDaysAgo)
             Get<SimpleSQLManager>("Db").QueryGeneric("INSERT INTO tbl_views(timestamp, video, status) VALUES(?, 101, 1)", globals.GetEpoch() - d * 86400L);
         return root;

@@ -14,23 +14,6 @@ namespace TMPro
 
 	public class TextMeshProUGUI : TMP_Text { }
 
-	public class TMP_InputField : Selectable
-	{
-		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
-		string m_Text = "";
-		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public SubmitEvent onEndEdit = new SubmitEvent();
-		bool focused;
-
-		// the setter fires onValueChanged when the text differs
-		public string text
-		{
-			get => m_Text;
-			set { value ??= ""; if (m_Text == value) return; m_Text = value; onValueChanged.Invoke(value); }
-		}
-		public void ActivateInputField() => focused = true;
-		// leaving the field ends the edit
-		public void DeactivateInputField() { if (focused) { focused = false; onEndEdit.Invoke(m_Text); } }
-	}
+	// the same field rules as the UI InputField
+	public class TMP_InputField : InputField { }
 }

@@ -95,7 +95,7 @@ namespace UnityEngine
 		public static void Run(float seconds, float dt = 1f / 30)
 		{
 			float end = Time.time + seconds;
-			while (Time.time < end - dt / 2 && !QuitRequested) { Frame(dt); Breathe(); }
+			while (Time.time < end - dt / 2 && !QuitRequested) { Frame(dt); Breathe(dt); }
 		}
 
 		/// <summary>Runs frames until cond holds, maxSeconds of simulated time passed or a quit; returns cond.</summary>
@@ -106,13 +106,14 @@ namespace UnityEngine
 			{
 				if (Time.time >= end || QuitRequested) return cond();
 				Frame(dt);
-				Breathe();
+				Breathe(dt);
 			}
 			return true;
 		}
 
-		// gives real I/O a moment while a coroutine waits, an async method is open or a continuation is due
-		static void Breathe() { if (ioWaiting || context.Busy) Thread.Sleep(2); }
+		// while a coroutine waits on I/O, an async method is open or a continuation is due, a frame takes
+		// its real time, as in Unity, so real answers arrive at the simulated time they would
+		static void Breathe(float dt) { if (ioWaiting || context.Busy) Thread.Sleep((int)(dt * 1000)); }
 
 		/// <summary>Destroys every object and clears time, quit flag, PlayerPrefs cache and the pointer.</summary>
 		public static void Reset()
