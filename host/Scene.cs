@@ -418,7 +418,13 @@ public static class Scene
         Labels();
         // the flags are pictures
         var flags = O("Canvas/MenuMain").GetComponent<FlagIcon>();
-        foreach (var f in typeof(FlagIcon).GetFields()) ((GameObject)f.GetValue(flags)).AddComponent<Image>().sprite = (Sprite)Value(flags, typeof(Sprite), f.Name);
+        // saved hidden: FlagIcon shows the chosen language's flag once there is one
+        foreach (var f in typeof(FlagIcon).GetFields())
+        {
+            var g = (GameObject)f.GetValue(flags);
+            g.AddComponent<Image>().sprite = (Sprite)Value(flags, typeof(Sprite), f.Name);
+            g.SetActive(false);
+        }
         // after Fill: the screens' own controls exist now
         foreach (var f in typeof(settings).GetFields())
             if (f.GetValue(set) is Toggle t) t.onValueChanged.AddListener(_ => set.SettingsChange());
