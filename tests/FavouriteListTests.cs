@@ -126,7 +126,7 @@ public class FavouriteListTests : IDisposable
         var sql = go.AddComponent<SimpleSQLManager>();
         sql.databaseFile = Path.Combine(dir, "user.db");
         sql.schemaResource = "Db/user";
-        sql.Execute("UPDATE tbl_settings SET favourites = '101:104:202'");
+        sql.Execute("UPDATE tbl_settings SET favourites = ?", "101:104:202");
         sql.Close();
 
         root = AppRun.Start(dir);

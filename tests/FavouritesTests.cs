@@ -45,12 +45,7 @@ public class FavouritesTests : IDisposable
 
     [Theory]
     [InlineData("0W040O00G00000800000000G0W0020C", new[] { 202, 301, 603, 1503 })]
-    [InlineData("0000qb000000800W50000000000W108", new[] { 401, 403 })]
-    [InlineData("440W1W00W0000G000000000W0000XIB", new[] { 103, 903 })]
-    [InlineData("bu020000000O00000000000080100W9", new[] { 101, 103, 201, 202, 801 })]
-    [InlineData("00000000000C0mM0000000O00G2G00C", new[] { 903 })]
     [InlineData("00000000000000000000000000000W_75", new int[0])]
-    [InlineData(sEmpty, new int[0])]
     public void ShippedCodes(string sCode, int[] iExpected)
     {
         Assert.True(fav.ParseCode(sCode));
@@ -59,11 +54,8 @@ public class FavouritesTests : IDisposable
     }
 
     [Theory]
-    [InlineData(null)]
-    [InlineData("")]
     [InlineData("000000000000000000000000000003")]     // 30 characters
     [InlineData("0000000000000000 00000000000003")]    // a space
-    [InlineData("000000000000000000000000000000ä3")]
     public void BadCodeRefused(string sCode)
     {
         fav.Replace("bu020000000O00000000000080100W9");

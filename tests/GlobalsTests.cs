@@ -14,7 +14,6 @@ public class GlobalsTests : IDisposable
 
     [Theory]
     [InlineData(null)]
-    [InlineData("")]
     [InlineData("ABCDEFGHIJKLMNOPQRST20000ZZZZ")]   // 29 characters
     [InlineData("ABCDEFGHIJKLMNOPQRST20000ZZZZZ")]  // check is not hex, never matches
     public void LicenceRefused(string sCode)

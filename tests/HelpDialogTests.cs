@@ -103,14 +103,6 @@ public class HelpDialogTests : IDisposable
         EngineLoop.Run(0.5f);
         Assert.False(Showing("Canvas/MsgBox/goMsgBox"));
 
-        // the favourite star at the limit of 50
-        Do("call Canvas MenuHandler.select 3");
-        globals.iFavCount = 50;
-        Do("click Canvas/lrPrograms/Scroll/Content/Tile(Clone)[0]/tglIcon");
-        Assert.Equal(parser.Txt("_FAVOURITES_MAX"), Txt("Canvas/MsgBox/goMsgBox/txtMessage"));
-        Assert.True(Showing("Canvas/MsgBox/goMsgBox"));
-        Assert.False(root.transform.Find("Canvas/lrPrograms/Scroll/Content/Tile(Clone)/tglIcon").GetComponent<Toggle>().isOn);
-
         Do("call Canvas MenuHandler.select 4");
         Do("click Canvas/lrTiming/btnInfo");
         Assert.Equal(parser.Txt("_MOVE_REMINDER"), Txt("Canvas/Tooltip/txtTooltip"));

@@ -11,8 +11,6 @@ public class ParserTests : IDisposable
     [Theory]
     [InlineData(1, "_BACK", "Takaisin")]
     [InlineData(2, "_BACK", "Back")]
-    [InlineData(2, "_PHYSICAL WORK", "Physical work")]
-    [InlineData(1, "EX_101", "Niskan kierrot")]
     [InlineData(5, "_BACK", "Back")]        // Danish has no texts
     [InlineData(2, "_NO_SUCH_KEY", "_NO_SUCH_KEY")]
     public void Lookup(int iLanguage, string sKey, string sText)

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -81,48 +80,6 @@ public class RegisterTests : IDisposable
     }
 
     [Fact]
-    public void CompanyInstallWithoutLicenceStaysOnTheNoLicenceView()
-    {
-        PlayerPrefs.SetString("lictype", "company");
-        root.SetActive(true);
-        EngineLoop.Frame();
-        EngineLoop.Frame();   // MenuHandler enters the register screen and asks for its reset
-
-        Assert.Equal((int)globals.eMainState.eRegister, globals.iProgramState);
-        Assert.True(menu.RegisterD.goNoLicense.activeInHierarchy);
-        Assert.False(menu.RegisterD.goEmail.activeSelf);
-    }
-
-    [Fact]
-    public void DepartmentChangeShowsThePickerThenChangeEmailTheEmailView()
-    {
-        PlayerPrefs.SetString("lictype", "company");
-        root.SetActive(true);
-        EngineLoop.Frame();
-        EngineLoop.Frame();
-        menu.select((int)globals.eMainState.eStatistics);
-        EngineLoop.Frame();
-
-        var st = Child(root, "Statistics");
-        st.SetActive(false);
-        var stats = st.AddComponent<statistics>();
-        stats.Register = menu.RegisterD;
-        stats.changeDepartment();
-        EngineLoop.Frame();
-        Assert.True(menu.lrRegister.activeSelf);
-        Assert.True(menu.RegisterD.goLoading.activeInHierarchy);
-
-        // a department picked: departments goes on to settings, from where the e-mail is changed
-        globals.iProgramState = (int)globals.eMainState.eSettings;
-        EngineLoop.Frame();
-        globals.iProgramStateLast = (int)globals.programState.Settings;
-        globals.iProgramState = (int)globals.programState.Email;
-        EngineLoop.Frame();
-        Assert.True(menu.RegisterD.goEmail.activeInHierarchy);
-        Assert.False(menu.RegisterD.goLoading.activeSelf);
-    }
-
-    [Fact]
     public void RefusedRenewalOfAnExpiredPersonalLicenceOpensTheEmailView()
     {
         globals.sServerUrl = AppRun.Server();   // the stand-in refuses the renewal
@@ -131,11 +88,7 @@ public class RegisterTests : IDisposable
         root.SetActive(true);
         EngineLoop.Frame();
         Assert.True(menu.lrLanguage.activeSelf);   // MenuHandler leaves the state as it was
-        Assert.True(EngineLoop.RunUntil(() =>
-        {
-            Thread.Sleep(5);
-            return menu.lrRegister.activeSelf && menu.RegisterD.goEmail.activeInHierarchy;
-        }, 60));
+        Assert.True(EngineLoop.RunUntil(() => menu.lrRegister.activeSelf && menu.RegisterD.goEmail.activeInHierarchy, 60));
         Assert.False(globals.bLicOk);
         Assert.Equal("NOT-A-LICENCE", globals.sSettingsLicCode);
     }

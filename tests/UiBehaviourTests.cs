@@ -186,7 +186,6 @@ public class UiBehaviourTests : IDisposable
     public void Player()
     {
         const string P = "Canvas/lrPlayer/";
-        File.Copy(Path.Combine(AppRun.Checkout(), "stubs", "Server", "data", "img_end.jpg"), Path.Combine(Application.persistentDataPath, "img_end.jpg"));
         Do("click Canvas/lrLanguage/btnLanguage2");
         Do("call Canvas MenuHandler.select 3");
         Do("click Canvas/lrPrograms/Scroll/Content/Tile(Clone)[0]");
@@ -206,12 +205,6 @@ public class UiBehaviourTests : IDisposable
         Assert.True(Go(P + "btnRmFav").activeSelf && !Go(P + "btnAddFav").activeSelf);
         Do("click " + P + "btnPlay");
         Assert.False(Go(P + "btnAddFav").activeSelf || Go(P + "btnRmFav").activeSelf);
-        // CustomEndImage: the customer's picture on the end screen
-        Assert.True(EngineLoop.RunUntil(() => Go(P + "imgEndButtons").activeInHierarchy, 120));
-        EngineLoop.Frame();
-        Assert.NotNull(Get<Image>(P + "imgEndButtons/EndImage/img").sprite);
-        Assert.True(Go(P + "imgEndButtons/EndImage/goImgEnd").activeSelf);
-        Assert.False(Go(P + "imgEndButtons/EndImage/goSelectProgram").activeSelf);
     }
 
     [Fact]

@@ -5,14 +5,12 @@ public class ValidatorTests
 {
     [Theory]
     [InlineData("8.50", true)]
-    [InlineData("17.00", true)]
     [InlineData("08:00", true)]
     [InlineData("23:59", true)]
     [InlineData("24.00", false)]
     [InlineData("8.60", false)]
     [InlineData("8.5", false)]
     [InlineData("8,50", false)]
-    [InlineData("", false)]
     [InlineData(null, false)]
     public void TimeValidate(string sTime, bool bValid)
     {

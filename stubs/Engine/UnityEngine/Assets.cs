@@ -23,7 +23,6 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		Color[] pixels;
-		internal byte[] imageBytes;
 		public TextureFormat format { get; }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { this.width = width; this.height = height; format = textureFormat; }
@@ -38,12 +37,11 @@ namespace UnityEngine
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
 
-		// keeps the bytes; the size comes from a PNG or JPEG header, nothing is decoded
+		// the size comes from a PNG or JPEG header, nothing is decoded
 		internal bool Load(byte[] data)
 		{
 			var size = ImageSize(data);
 			if (size == null) return false;
-			imageBytes = data;
 			(width, height) = size.Value;
 			pixels = null;
 			return true;
@@ -76,14 +74,13 @@ namespace UnityEngine
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
 
 		// a rect outside the texture throws, as in Unity
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
 			if (rect.xMin < 0 || rect.yMin < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
 				throw new ArgumentException($"Could not create sprite ({rect.x}, {rect.y}, {rect.width}, {rect.height}) from a texture ({texture.width}, {texture.height}).");
-			return new Sprite { texture = texture, rect = rect, name = texture.name };
+			return new Sprite { texture = texture, name = texture.name };
 		}
 	}
 
@@ -111,11 +108,9 @@ namespace UnityEngine
 		public void Play() => isPlaying = true;
 	}
 
-	/// <summary>Remembers the clip last played.</summary>
 	public class Animation : Behaviour
 	{
-		public string lastPlayed { get; private set; }
-		public bool Play(string animation) { lastPlayed = animation; return true; }
+		public bool Play(string animation) => true;
 	}
 
 	public class AnimationCurve

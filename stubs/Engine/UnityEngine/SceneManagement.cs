@@ -1,15 +1,5 @@
-// Stand-in for the Unity engine: the one scene, holding the loop's root objects.
-using System.Linq;
-
+// Stand-in for the Unity engine: the namespace src/ imports; nothing in it is called.
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public GameObject[] GetRootGameObjects() => EngineLoop.Roots.ToArray();
-	}
-
-	public static class SceneManager
-	{
-		public static Scene GetActiveScene() => new Scene();
-	}
+	public static class SceneManager { }
 }

@@ -63,22 +63,11 @@ namespace UnityEngine
 
 	public sealed class RectTransform : Transform
 	{
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 
-		// size from the anchors in the parent's rect (the screen at the top) plus sizeDelta
-		public Rect rect
-		{
-			get
-			{
-				var ps = parent_ is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
-				var size = Vector2.Scale(ps, anchorMax - anchorMin) + sizeDelta;
-				return new Rect(-size.x * pivot.x, -size.y * pivot.y, size.x, size.y);
-			}
-		}
+		// anchors and pivot in the middle, as nothing sets them: sizeDelta around the position
+		Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
 		public void GetWorldCorners(Vector3[] corners)
 		{
 			var r = rect; var p = position;
@@ -89,7 +78,7 @@ namespace UnityEngine
 		internal override void CopyTransform(Transform t)
 		{
 			base.CopyTransform(t);
-			if (t is RectTransform r) { anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; sizeDelta = r.sizeDelta; }
+			if (t is RectTransform r) sizeDelta = r.sizeDelta;
 		}
 	}
 }

@@ -30,7 +30,6 @@ namespace UnityEngine.Video
 		public float frameRate => prepared ? 30f : 0f;
 		public ulong frameCount => prepared ? (ulong)Math.Round(len * 30) : 0;
 		public double length => prepared ? len : 0;
-		public bool isPrepared => prepared;
 		public bool isPlaying => playing;
 		public Texture texture => prepared ? (tex ??= new RenderTexture(1280, 720, 0)) : null;
 		public double time => prepared ? pos : 0;
