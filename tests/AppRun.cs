@@ -42,11 +42,17 @@ static class AppRun
 
     public static string NewDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app-" + Guid.NewGuid())).FullName;
 
-    /// <summary>Resets the engine and globals, builds the scene over <paramref name="dir"/> and returns its root.</summary>
-    public static GameObject Start(string dir, bool bServer = false)
+    /// <summary>The engine and globals as a new process has them.</summary>
+    public static void Fresh()
     {
         EngineLoop.Reset();
         foreach (var (f, v) in fresh) f.SetValue(null, Copy(v));
+    }
+
+    /// <summary>Resets the engine and globals, builds the scene over <paramref name="dir"/> and returns its root.</summary>
+    public static GameObject Start(string dir, bool bServer = false)
+    {
+        Fresh();
         globals.sServerUrl = bServer ? Server() : Closed();
         // async answers must not wait for xunit's context, which this thread's frames keep busy
         System.Threading.SynchronizationContext.SetSynchronizationContext(null);

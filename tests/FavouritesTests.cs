@@ -10,9 +10,7 @@ public class FavouritesTests : IDisposable
 
     public FavouritesTests()
     {
-        EngineLoop.Reset();
-        globals.iFavourites = new int[100];
-        globals.iFavCount = 0;
+        AppRun.Fresh();
         fav = new GameObject().AddComponent<favourites>();
     }
 

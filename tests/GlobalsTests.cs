@@ -4,7 +4,7 @@ using Xunit;
 public class GlobalsTests : IDisposable
 {
     // no scene left over from another test (its service check would count as offline)
-    public GlobalsTests() => UnityEngine.EngineLoop.Reset();
+    public GlobalsTests() => AppRun.Fresh();
 
     public void Dispose()
     {

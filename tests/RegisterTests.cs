@@ -13,7 +13,7 @@ public class RegisterTests : IDisposable
 
     public RegisterTests()
     {
-        EngineLoop.Reset();
+        AppRun.Fresh();
         Directory.CreateDirectory(dir);
         Application.persistentDataPath = dir;
         Application.dataPath = dir + "/app";
