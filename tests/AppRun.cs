@@ -42,6 +42,17 @@ static class AppRun
 
     public static string NewDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app-" + Guid.NewGuid())).FullName;
 
+    /// <summary>What Debug.Log wrote (to standard error) while the action ran.</summary>
+    public static string Logged(Action a)
+    {
+        var log = new StringWriter();
+        var was = Console.Error;
+        Console.SetError(log);
+        try { a(); }
+        finally { Console.SetError(was); }
+        return log.ToString();
+    }
+
     /// <summary>The engine and globals as a new process has them.</summary>
     public static void Fresh()
     {

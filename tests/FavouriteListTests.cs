@@ -109,12 +109,7 @@ public class FavouriteListTests : IDisposable
     public void DatabaseSelfTestPasses()
     {
         root = AppRun.Start(AppRun.NewDir());
-        var log = new StringWriter();
-        var err = Console.Error;
-        Console.SetError(log);
-        try { Do("call Db/Test dbtest.RunAllDatabaseTests"); }
-        finally { Console.SetError(err); }
-        Assert.Contains("All database migration tests passed", log.ToString());
+        Assert.Contains("All database migration tests passed", AppRun.Logged(() => Do("call Db/Test dbtest.RunAllDatabaseTests")));
     }
 
     [Fact]

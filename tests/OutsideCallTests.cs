@@ -161,15 +161,10 @@ public class OutsideCallTests : IDisposable
     [Fact]
     public void GamingServicesStartWithTheirEnvironment()
     {
-        var log = new StringWriter();
-        var was = Console.Error;
-        Console.SetError(log);
-        try
+        Assert.Contains("environment production", AppRun.Logged(() =>
         {
             new GameObject("App").AddComponent<GamingServices>();
             EngineLoop.Frame();
-        }
-        finally { Console.SetError(was); }
-        Assert.Contains("environment production", log.ToString());
+        }));
     }
 }

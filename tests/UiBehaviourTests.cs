@@ -155,12 +155,7 @@ public class UiBehaviourTests : IDisposable
         // gui_body placed the figure
         Assert.Equal(new Vector3(-1477.031f, 99.96f, 99.5f), Go("Body/goBody").transform.position);
         // RaycastExample logs what the pointer presses
-        var log = new StringWriter();
-        var was = Console.Error;
-        Console.SetError(log);
-        try { Do("point Body/goBody/bodypart_niska_grey"); }
-        finally { Console.SetError(was); }
-        Assert.Contains("bodypart_niska_grey\n", log.ToString());
+        Assert.Contains("bodypart_niska_grey\n", AppRun.Logged(() => Do("point Body/goBody/bodypart_niska_grey")));
         Do("click Canvas/lrSettings/tglRandomGroups");
         Assert.False(Go("Body/goBody").activeInHierarchy);
     }

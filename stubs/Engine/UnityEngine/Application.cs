@@ -6,11 +6,10 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		static string persistent, data, streaming;
+		static string persistent, data;
 
 		public static string persistentDataPath { get => persistent ??= Path.Combine(AppContext.BaseDirectory, "persistent"); set => persistent = value; }
 		public static string dataPath { get => data ??= Path.Combine(AppContext.BaseDirectory, "App_Data"); set => data = value; }
-		public static string streamingAssetsPath { get => streaming ??= Path.Combine(dataPath, "StreamingAssets"); set => streaming = value; }
 		public static string version { get; set; } = "1.0";
 		public static int targetFrameRate { get; set; } = -1;
 
