@@ -314,14 +314,20 @@ public static class Scene
         Group("Canvas/lrStatistics/Scale", "tglScaleWeek", "tglScaleMonth", "tglScaleYear");
         foreach (var s in new[] { "tglScaleWeek", "tglScaleMonth", "tglScaleYear" })
             Check("Canvas/lrStatistics/" + s, on => { if (on) { st.SetScale(); st.Search(); } });
-        Group("Canvas/lrStatistics/Hr", "tglHrPersonal", "tglHrCompany", "tglHrDepartment");
-        Check("Canvas/lrStatistics/tglHrPersonal", on => { if (on) st.GetPersonalReport(); });
-        Check("Canvas/lrStatistics/tglHrCompany", on => { if (on) st.SelectCompanyUsage(); });
-        Check("Canvas/lrStatistics/tglHrDepartment", on => { if (on) st.GetCompanyReport(); });   // the picker first while no search department is set
+        // the company controls under the objects statistics.cs shows by HR mode: the company choice and
+        // Download in goHrField2, the department choice and its search in goHrDepartment within it,
+        // the user count in UserCount
+        const string hr = "Canvas/lrStatistics/goHrField2/", hrDep = hr + "goHrDepartment/";
+        Group(hr + "Hr", "tglHrPersonal", "tglHrCompany", "goHrDepartment/tglHrDepartment");
+        Check(hr + "tglHrPersonal", on => { if (on) st.GetPersonalReport(); });
+        Check(hr + "tglHrCompany", on => { if (on) st.SelectCompanyUsage(); });
+        Check(hrDep + "tglHrDepartment", on => { if (on) st.GetCompanyReport(); });   // the picker first while no search department is set
         Click("Canvas/lrStatistics/btnSearch", st.SearchClick);
         Click("Canvas/lrStatistics/goChangeDepartment", st.changeDepartment);
-        Click("Canvas/lrStatistics/ChangeDepartment", st.changeDepartmentSearch);
-        Click("Canvas/lrStatistics/btnDownload", st.DownloadCompanyReport);
+        Click(hrDep + "ChangeDepartment", st.changeDepartmentSearch);
+        Click(hr + "btnDownload", st.DownloadCompanyReport);
+        foreach (var p in new[] { hr + "txtHrCaptionPersonal", hr + "txtHrCaptionCompany", hrDep + "txtHrCaptionDepartment", hrDep + "sDepartmenSearch",
+            hrDep + "ChangeDepartment/txtSelectDepartment", "Canvas/lrStatistics/UserCount/txtHrCaptionUsers", "Canvas/lrStatistics/UserCount/labUsers" }) O(p);
         var gl = C<goals>("Canvas/lrStatistics/goGoals");
         Click("Canvas/lrStatistics/goGoals/btnGoalDay", gl.SetGoalDay);
         Click("Canvas/lrStatistics/goGoals/btnGoalWeek", gl.SetGoalWeek);

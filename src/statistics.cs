@@ -252,7 +252,7 @@ public class statistics : MonoBehaviour
         dBegin_ = dCurrent_;
 
         // More than 52 days in the range switches to weekly buckets; otherwise one bucket per day.
-        iDays = (int)(dEnd_ - dBegin_).TotalDays;
+        iDays = (int)Math.Ceiling((dEnd_ - dBegin_).TotalDays);
 
         CleanBars();
 
@@ -658,7 +658,9 @@ public class statistics : MonoBehaviour
         int iCount = 0;
         int value_ = 0;
 
-        while (d <= dtEnd)
+        // In week mode a step is looked up while its week has begun by the end day, so the current
+        // week is counted.
+        while ((bWeekmode ? d.AddDays(-((int)d.DayOfWeek + 6) % 7) : d) <= dtEnd)
         {
             if (bWeekmode)
             {

@@ -17,9 +17,10 @@ public class RegistrationTests
     static GameObject StatisticsSearch(string code)
     {
         var root = StartupTests.Started(StartupTests.Stored(StartupTests.Refused(code)), true, true);
+        globals.iHrMode = 2;   // the department search shows in HR mode 2
         root.transform.Find("Canvas").GetComponent<MenuHandler>().select((int)globals.eMainState.eStatistics);
         EngineLoop.Frame();
-        HostConsole.Do("click Canvas/lrStatistics/ChangeDepartment");
+        HostConsole.Do("click Canvas/lrStatistics/goHrField2/goHrDepartment/ChangeDepartment");
         Assert.True(EngineLoop.RunUntil(() => globals.sDepartments != "---", 10));
         EngineLoop.Run(0.2f);
         return root;

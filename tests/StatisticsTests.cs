@@ -71,6 +71,28 @@ public class StatisticsTests : IDisposable
         Assert.Equal(Bars(11, (5, 0.5)), Bars());
         Assert.Equal("1", Text("labTotal"));
         Assert.Equal(Get<TMP_InputField>(S + "txtBegin").text + " - " + Get<TMP_InputField>(S + "txtEnd").text, Text("labTitle"));
+
+        // 53 days are more than 52: weeks, the last one holding today
+        Range(DateTime.Today.AddDays(-52), DateTime.Today);
+        Assert.Equal(Bars(8, (4, 0.167), (7, 0.5)), Bars());
+    }
+
+    [Fact]
+    public void HrControlsShowByHrMode()
+    {
+        Start(false);
+        globals.iHrMode = 2;
+        Select(5);
+        string[] controls = { "goHrField2/tglHrCompany", "goHrField2/btnDownload", "UserCount/labUsers",
+            "goHrField2/goHrDepartment/tglHrDepartment", "goHrField2/goHrDepartment/ChangeDepartment" };
+        bool[] Showing() => controls.Select(c => root.transform.Find(S + c).gameObject.activeInHierarchy).ToArray();
+        Assert.Equal(new[] { true, true, true, true, true }, Showing());
+        globals.iHrMode = 1;
+        EngineLoop.Frame();
+        Assert.Equal(new[] { true, true, true, false, false }, Showing());
+        globals.iHrMode = 0;
+        EngineLoop.Frame();
+        Assert.Equal(new[] { false, false, false, false, false }, Showing());
     }
 
     [Fact]
@@ -80,15 +102,15 @@ public class StatisticsTests : IDisposable
         Get<dbUser>("Db").LogView(101, 1);   // not on the server yet
         globals.iHrMode = 1;
         Select(5);
-        Get<Button>(S + "btnDownload").onClick.Invoke();
-        On("tglHrCompany");
+        Get<Button>(S + "goHrField2/btnDownload").onClick.Invoke();
+        On("goHrField2/tglHrCompany");
         Assert.Equal("2", Text("labTotal"));
-        Assert.Equal("1", Text("labUsers"));
+        Assert.Equal("1", Text("UserCount/labUsers"));
         Assert.Equal(Bars(7, (6, 0.5)), Bars());
 
-        On("tglHrPersonal");
+        On("goHrField2/tglHrPersonal");
         Assert.Equal("3", Text("labTotal"));
-        Assert.Equal("", Text("labUsers"));
+        Assert.Equal("", Text("UserCount/labUsers"));
     }
 
     [Fact]
@@ -98,7 +120,7 @@ public class StatisticsTests : IDisposable
         globals.iHrMode = 2;
         Select(5);
         // no search department yet: the picker opens, its leaf comes back to statistics
-        On("tglHrDepartment");
+        On("goHrField2/goHrDepartment/tglHrDepartment");
         Assert.Equal(1, globals.iProgramState);
         Pick("Production");
         Pick("Hall 2");
@@ -107,8 +129,13 @@ public class StatisticsTests : IDisposable
 
         // the department stays chosen; a search asks the server
         Range(DateTime.Today.AddDays(-6), DateTime.Today);
-        Assert.Equal("2 1", Text("labTotal") + " " + Text("labUsers"));
+        Assert.Equal("2 1", Text("labTotal") + " " + Text("UserCount/labUsers"));
         Assert.Equal(Bars(7, (6, 0.5)), Bars());
+
+        // 12 months by week run through the current week
+        On("tglScaleYear");
+        EngineLoop.RunUntil(() => Get<Button>(S + "btnSearch").enabled, 30);
+        Assert.Equal(0.5, Bars().LastOrDefault());
 
         // over 52 days: weeks, sampled from a Monday nine weeks back
         DateTime monday = DateTime.Today.AddDays(-((int)DateTime.Today.DayOfWeek + 6) % 7 - 63);
@@ -136,10 +163,10 @@ public class StatisticsTests : IDisposable
         globals.sSettingsLicCode = ReportingTests.Lic();
         globals.iHrMode = 2;
         Select(5);
-        On("tglHrCompany");
+        On("goHrField2/tglHrCompany");
         Assert.True(EngineLoop.RunUntil(() => Text("labTotal") == "ER:1", 30));
         Assert.True(Get<Button>(S + "btnSearch").enabled);
-        On("tglHrPersonal");
+        On("goHrField2/tglHrPersonal");
         Assert.Equal("1", Text("labTotal"));
     }
 
