@@ -22,7 +22,7 @@ public class translatorTerms : MonoBehaviour
     public InputField txtTerms1P;
     public InputField txtTerms2P;
 
-    int iPrevLanguage;
+    int iPrevLanguage = -1;
     bool bPrevBuyDelay = false;
     private void Update()
     {

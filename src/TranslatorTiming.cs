@@ -6,7 +6,7 @@ using TMPro;
 /// </summary>
 public class translatorTiming : MonoBehaviour
 {
-    int iPrevLanguage;
+    int iPrevLanguage = -1;
     public TextMeshProUGUI txtNumbeOfVideos;
     public TextMeshProUGUI txtSelectVideo;
     public TextMeshProUGUI txtPostboneLabel;
@@ -19,7 +19,6 @@ public class translatorTiming : MonoBehaviour
 
     private void Update()
     {
-        // iPrevLanguage starts at 0, so with language 0 the texts are never set on start.
         if (iPrevLanguage == globals.iSettingsLanguage)
         {
             return;

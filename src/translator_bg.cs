@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class translator_bg : MonoBehaviour
 {
     public Text txtEndText;
-    int iPrevLanguage;
+    int iPrevLanguage = -1;
     // Start is called before the first frame update
     void Start()
     {

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// </summary>
 public class translator_departments : MonoBehaviour
 {
-    int iPrevLanguage;
+    int iPrevLanguage = -1;
     public Text txtTopic;
     public Text txtBackButton;
     public Text txtSelectDepartment;

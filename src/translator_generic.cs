@@ -41,7 +41,7 @@ public class translator_generic : MonoBehaviour
     public string key15;
     public string key16;
 
-    int iPrevLanguage;
+    int iPrevLanguage = -1;
     void Start()
     {
         
@@ -50,7 +50,6 @@ public class translator_generic : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // iPrevLanguage starts at 0, so with language 0 the first frame changes nothing.
         if (iPrevLanguage == globals.iSettingsLanguage)
         {
             return;

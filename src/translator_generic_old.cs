@@ -18,7 +18,7 @@ public class translator_generic_old : MonoBehaviour
     public string key4;
     public string key5;
 
-    int iPrevLanguage;
+    int iPrevLanguage = -1;
     void Start()
     {
         

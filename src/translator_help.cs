@@ -24,7 +24,7 @@ public class translator_help : MonoBehaviour
     public Text txtHelp7;
     public Text txtCopyright;
 
-    int iPrevLanguage;
+    int iPrevLanguage = -1;
     public Text txtVideoTitle;
     // Start is called before the first frame update
     void Start()

@@ -153,4 +153,29 @@ public class StartupTests
         Started(dir, false);
         Assert.Equal(2, globals.iSettingsLanguage);
     }
+
+    [Fact]
+    public void ScreensOpenedBeforeALanguageIsChosenShowTheDefaultLanguage()
+    {
+        // a first launch: language 0, whose texts are the English ones
+        var root = Started(AppRun.NewDir(), true);
+        Assert.Equal(0, globals.iSettingsLanguage);
+        string Txt(string path) => root.transform.Find("Canvas/" + path).GetComponent<TMPro.TMP_Text>()?.text
+            ?? root.transform.Find("Canvas/" + path).GetComponent<UnityEngine.UI.Text>().text;
+        HostConsole.Do("call Canvas MenuHandler.select 4");
+        Assert.Equal(parser.Txt("_MENU_TIMING"), Txt("MenuMain/tglTiming/txt"));
+        Assert.Equal("60 " + parser.Txt("_SKIP_MIN"), Txt("lrTiming/txtPostbone60"));
+        HostConsole.Do("click Canvas/MenuMain/tglHelp");
+        Assert.Equal("help_1_en", root.transform.Find("Canvas/lrHelp/imgHelp1").GetComponent<UnityEngine.UI.Image>().sprite?.name);
+        Assert.Equal(parser.Txt("_HELP_1"), Txt("lrHelp/txtHelp1"));
+        HostConsole.Do("call Canvas MenuHandler.select 2");
+        Assert.Equal(parser.Txt("_CUSTOMISE"), Txt("lrSettings/Info/tglSource/txtSource"));
+        HostConsole.Do("call Canvas MenuHandler.select 8");
+        Assert.Equal(parser.Txt("_I_HAVE_READ_THE_TERMS_OF_USE_AND_ACCEPT_THEM"), Txt("lrBuy/txtAcceptL"));
+        HostConsole.Do("call Canvas MenuHandler.select 1");
+        HostConsole.Do("call Canvas/lrRegister/RegisterD register.StateChange 5");   // the department picker
+        Assert.Equal(parser.Txt("_SELECT_DEPARTMENT"), Txt("lrRegister/RegisterD/goLoading/txtTopic"));
+        HostConsole.Do("call Canvas MenuHandler.select 11");
+        Assert.Equal(parser.Txt("_SEE_YOU_SOON"), Txt("goExiting/txtEndText"));
+    }
 }
