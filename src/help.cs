@@ -105,6 +105,9 @@ public class help : MonoBehaviour
             if (bActive)
             {
                 txtHelp.text = parser.Txt(sKeyProgramsFavourites);
+                txtHelpLandscape.text = parser.Txt(sKeyProgramsFavourites);
+                txtHelpPortrait.text = parser.Txt(sKeyProgramsFavourites);
+                SetPrevNextStatus();
                 return;
             }
             bActive = goPrograms.activeSelf;
@@ -138,6 +141,8 @@ public class help : MonoBehaviour
             if (goStatisticsGoals.activeSelf)
             {
                 txtHelp.text = parser.Txt("_HELP_GOALS");
+                txtHelpLandscape.text = parser.Txt("_HELP_GOALS");
+                txtHelpPortrait.text = parser.Txt("_HELP_GOALS");
                 ResetPageAndUpdateArrows();
                 return;
             }
@@ -190,6 +195,8 @@ public class help : MonoBehaviour
             if (bActive)
             {
                 txtHelp.text = parser.Txt(sKeySettingsRepeatFavourites);
+                txtHelpLandscape.text = parser.Txt(sKeySettingsRepeatFavourites);
+                txtHelpPortrait.text = parser.Txt(sKeySettingsRepeatFavourites);
                 ResetPageAndUpdateArrows();
                 return;
             }

@@ -35,6 +35,10 @@ public class HelpDialogTests : IDisposable
         Assert.Equal("help_1_en", root.transform.Find(H + "imgHelp1").GetComponent<Image>().sprite.name);
         Assert.Equal(parser.Txt("_HELP_1"), Txt(H + "txtHelp1"));
         Assert.True(Showing("Canvas/lrPrograms/goHelp1") && !Showing("Canvas/lrPrograms/goHelp"));   // the favourites tab's overlay
+        // its two pages: forward from the first, back from the second
+        Assert.True(Showing(H + "goNext") && !Showing(H + "goPrev"));
+        Do("click " + H + "goNext");
+        Assert.True(Showing(H + "goPrev") && !Showing(H + "goNext"));
 
         Do("click Canvas/MenuMain/tglStatistics");
         Assert.False(Showing("Canvas/lrHelp"));
