@@ -130,6 +130,11 @@ public class departments : MonoBehaviour {
         for (i = 0; i < iItems; i++)
         {
             GameObject goItem = goListItems[i];
+            // Slots past the AddListItem limit hold null.
+            if (null == goItem)
+            {
+                continue;
+            }
             tgl = goItem.transform.GetComponent<Toggle>();
             // Returns the path of the first toggle that is on. With no toggle on, this returns "",
             // and Click then only rebuilds the top level.

@@ -57,9 +57,9 @@ public class statistics : MonoBehaviour
 
     private int iDownloadStatus;
     /// <summary>
-    /// Holds at most 100 bar objects; a chart with more bars than this would overrun it.
+    /// Holds up to 1000 bar objects, as many as the values and labels below.
     /// </summary>
-    GameObject[] goListItems = new GameObject[100];
+    GameObject[] goListItems = new GameObject[1000];
     private Image[] Bars = new Image[1000];
     private Text[]  BarLabels = new Text[1000];
     private int[]                iValues = new int[1000];
@@ -108,7 +108,7 @@ public class statistics : MonoBehaviour
     public void CleanBars()
     {
         int i = 0;
-        // Walks all 100 slots and nulls them, so a later chart starts from an empty list.
+        // Walks all slots and nulls them, so a later chart starts from an empty list.
         for (i = 0; i < goListItems.Length; i++)
         {
             if (null != goListItems[i])
@@ -379,7 +379,7 @@ public class statistics : MonoBehaviour
         }
     }
 
-    private void CompanyReportDownload(string sFile)
+    private IEnumerator CompanyReportDownload(string sFile)
     {
         string url = globals.ServerUrl("https://reporting.samplevendor.example/static/" + sFile);
 
@@ -389,8 +389,7 @@ public class statistics : MonoBehaviour
 
         var www = new WWW(url);
 
-        // Busy-waits on the main thread until the download ends, so the frame is blocked
-        // meanwhile.
+        // Polls once a frame until the download ends, so the app keeps running meanwhile.
         while (!www.isDone)
         {
             progress = "downloaded " + (www.progress * 100).ToString() + "%";
@@ -400,12 +399,17 @@ public class statistics : MonoBehaviour
             {
                 iDownloadStatus = 2;
             }
+            yield return null;
         }
 
         if (www.error != null)
         {
             UnityEngine.Debug.Log(www.error);
             iDownloadStatus = 2;
+            // The old file is reopened, since DownloadCompanyReport closed it.
+            dbCompany.Init();
+
+            btnSearch.enabled = true;
         }
         else
         {
@@ -413,7 +417,7 @@ public class statistics : MonoBehaviour
             File.WriteAllBytes(Application.persistentDataPath + "/company.db", www.bytes);
             UnityEngine.Debug.Log("Download compleed");
             iDownloadStatus = 3;
-            // The database is reopened only after the new file is written, since
+            // On success the database is reopened only after the new file is written, since
             // DownloadCompanyReport closed it first.
             dbCompany.Init();
 
@@ -481,7 +485,9 @@ public class statistics : MonoBehaviour
         // The first 20 characters of the licence code name the file; a shorter code throws.
         string sCode = globals.sSettingsLicCode.Substring(0, 20);
 
-        CompanyReportDownload(sCode + ".db");
+        // Run on dbCompany, which stays active, so leaving the screen does not stop the download
+        // with the database closed.
+        dbCompany.StartCoroutine(CompanyReportDownload(sCode + ".db"));
 
     }
 
@@ -497,6 +503,10 @@ public class statistics : MonoBehaviour
         DateTime    d, dBegin, dEnd;
         string url;
         Dictionary<string,string> dic;
+
+        // Parsed before the button is disabled, so a date typed in another form leaves it usable.
+        DateTime dtBegin = ParseDate(sBegin + " 00:00:00");
+        DateTime dtEnd = ParseDate(sEnd + " 23:59:59");
 
         btnSearch.enabled = false;
 
@@ -526,9 +536,6 @@ public class statistics : MonoBehaviour
         bool bWeekmode = false;
         string sMode = "";
         string sFormat = "";
-
-        DateTime dtBegin = ParseDate(sBegin + " 00:00:00");
-        DateTime dtEnd = ParseDate(sEnd + " 23:59:59");
 
         TimeSpan tspanDiff = dtEnd - dtBegin;
 

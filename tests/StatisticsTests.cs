@@ -103,6 +103,8 @@ public class StatisticsTests : IDisposable
         globals.iHrMode = 1;
         Select(5);
         Get<Button>(S + "goHrField2/btnDownload").onClick.Invoke();
+        Assert.False(Get<Button>(S + "btnSearch").enabled);   // frames go on while it downloads
+        Assert.True(EngineLoop.RunUntil(() => Get<Button>(S + "btnSearch").enabled, 30));
         On("goHrField2/tglHrCompany");
         Assert.Equal("2", Text("labTotal"));
         Assert.Equal("1", Text("UserCount/labUsers"));
@@ -142,9 +144,19 @@ public class StatisticsTests : IDisposable
         Range(monday, DateTime.Today);
         Assert.Equal(Bars(10, (9, 0.5)), Bars());
 
+        // two years: over 100 weeks, the last holding today
+        Range(DateTime.Today.AddYears(-2), DateTime.Today);
+        Assert.Equal(0.5, Bars().LastOrDefault());
+
         Range(new DateTime(2020, 1, 1), new DateTime(2020, 1, 7));
         Assert.Equal("0", Text("labTotal"));
         Assert.Empty(Bars());
+        Assert.True(Get<Button>(S + "btnSearch").enabled);
+
+        // a date typed in another form searches nothing and leaves the button usable
+        Get<TMP_InputField>(S + "txtBegin").text = "2020-01-01";
+        Get<Button>(S + "btnSearch").onClick.Invoke();
+        EngineLoop.Run(0.2f);
         Assert.True(Get<Button>(S + "btnSearch").enabled);
     }
 
@@ -168,6 +180,11 @@ public class StatisticsTests : IDisposable
         Assert.True(Get<Button>(S + "btnSearch").enabled);
         On("goHrField2/tglHrPersonal");
         Assert.Equal("1", Text("labTotal"));
+
+        // HR mode 1: a failed download of the company database
+        globals.iHrMode = 1;
+        Get<Button>(S + "goHrField2/btnDownload").onClick.Invoke();
+        Assert.True(EngineLoop.RunUntil(() => Get<Button>(S + "btnSearch").enabled, 30));
     }
 
     [Fact]
