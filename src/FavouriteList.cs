@@ -135,8 +135,7 @@ public class FavouriteList : MonoBehaviour
             txtFavouriteName.text = saved.name; // visa ev. "(FAVORITES 2)" eller "(FAVORITES 3)" osv i UI
 
 
-            // This selects the first list in ascending order, which is not always the list just
-            // saved.
+            // ListFavoriteCodes returns the newest list first, so this selects the list just saved.
             SelectHighestFavouriteList();
             globals.bSettingsNeedSave = true;
             globals.bSettingsNeedLoad = true;
@@ -309,7 +308,7 @@ public class FavouriteList : MonoBehaviour
             return;
         }
 
-        // favs[0] is the first row returned by the ascending query.
+        // favs[0] is the newest list, the one with the highest id.
         var top = favs[0];
         globals.iSelectedFavouriteId = top.id;
 

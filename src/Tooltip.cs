@@ -25,7 +25,8 @@ public class Tooltip : MonoBehaviour
         }
 
         gameObject.SetActive(true);
-        // Each show starts its own timer, so an earlier timer can hide a later show early.
+        // Each show stops the earlier timer and starts its own, so a later show lasts its full time.
+        StopAllCoroutines();
         StartCoroutine(DelayThenHide(2.0f));
     }
     public void TooltipHide()

@@ -48,11 +48,15 @@ public class UIBlurOverlay : MonoBehaviour
         RenderTexture.ReleaseTemporary(rt);
 
         // 🔧 Flip the screenshot vertically to match Unity GL coordinates
+        Texture2D unflipped = screenshot;
         screenshot = FlipTextureVertically(screenshot);
+        Destroy(unflipped);
 
         // Re-enable blur image
         blurImage.enabled = true;
-        // Each call creates new Texture2D objects, and the old textures are not destroyed here.
+        // Each call creates a new Texture2D, so the one an earlier call showed is destroyed.
+        if (bBlurring)
+            Destroy(blurImage.texture);
         blurImage.texture = screenshot;
         blurImage.material = blurMaterial;
 
@@ -75,8 +79,8 @@ public class UIBlurOverlay : MonoBehaviour
 
         if (uiCamera != null)
         {
-			min = uiCamera.ScreenToViewportPoint(corners[0]);
-			max = uiCamera.ScreenToViewportPoint(corners[2]);
+			min = uiCamera.WorldToViewportPoint(corners[0]);
+			max = uiCamera.WorldToViewportPoint(corners[2]);
 		}
         else
         {

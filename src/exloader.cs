@@ -317,8 +317,8 @@ public class exloader : MonoBehaviour
     {
         Debug.Log("exloader: script was enabled");
         Debug.Log("exloader: iSelectedGroup:" + globals.iSelectedGroup);
-        // Clears indices 0..15; the group 16 toggle is not cleared here.
-        for (int i = 0; i < 16; i++)
+        // Clears the favourites tab and all sixteen group toggles.
+        for (int i = 0; i < 17; i++)
         {
             tglGroups[i].SetIsOnWithoutNotify(false);
         }

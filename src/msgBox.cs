@@ -38,14 +38,15 @@ public class msgBox : MonoBehaviour
 
 	void Update()
 	{
-		// Posting the same text twice does nothing. Each new text starts its own hide timer, so an
-		// earlier timer can hide a newer message early.
+		// Posting the same text twice does nothing. Each new text stops the earlier hide timer and
+		// starts its own, so a newer message shows its full 4 seconds.
 		if (globals.sMessageBoxMessage != sMessageBoxMessagePrev)
 		{
 			txtMessage.text
 				= globals.sMessageBoxMessage;
 			sMessageBoxMessagePrev = globals.sMessageBoxMessage;
 			goMsgBox.SetActive(true);
+			StopAllCoroutines();
 			StartCoroutine(this.MsgBoxHide(4.0f));
 		}
 	}

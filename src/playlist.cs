@@ -164,6 +164,11 @@ public class playlist : MonoBehaviour
 		if ((globals.iRandomSettings & 1) > 0 && globals.iFavCount >= 3)
 		{
 			//playlist of favourites
+			if (iRandomPos >= globals.iFavCount)
+			{
+				globals.iRandomPos = 0;
+				iRandomPos = 0;
+			}
 			int iProblem = iRandomPos;
 			int iPoolHere = 0;
 			// One pass over the favourites. Skipped ids shrink the pool: with 5 favourites and
@@ -189,6 +194,7 @@ public class playlist : MonoBehaviour
 			if (globals.iRandomPos >= globals.iRandomPoolSize)
 			{
 				globals.iRandomPos = 0;
+				iRandomPos = 0;
 			}
 			int iProblem = iRandomPos;
 			int iPoolHere = 0;

@@ -969,8 +969,10 @@ public class settings : MonoBehaviour
         if (tglTimingOwn.isOn)
             globals.iSettingsTiming = 99999;
 
-        // Favourites, groups and body-groups each replace the whole value. Sitting and Standing
-        // are then added on top, e.g. groups + Sitting = 2 + Sitting.
+        // Favourites, groups and body-groups each replace the whole value; with none of them on the
+        // stored mode stays. Sitting and Standing are then added on top, e.g. groups + Sitting = 2 +
+        // Sitting, so their old bits are cleared first.
+        globals.iRandomSettings &= ~(Constants.RANDOM_SITTING | Constants.RANDOM_STANDING);
         if (tglRandomFav.isOn)
             globals.iRandomSettings = 1;
 

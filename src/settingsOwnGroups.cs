@@ -41,9 +41,7 @@ public class settingsOwnGroups : MonoBehaviour
         if (tglGroup1.isOn){ i++; bCanSit = true; bCanStand = true; }
         if (tglGroup2.isOn){ i++; bCanSit = true; bCanStand = true; }
         if (tglGroup3.isOn){ i++; bCanSit = true; bCanStand = true; }
-        // Unlike its neighbours this group sets only bCanSit, so selecting it alone leaves the
-        // posture toggles locked.
-        if (tglGroup4.isOn){ i++; bCanSit = true; bCanSit = true; }
+        if (tglGroup4.isOn){ i++; bCanSit = true; bCanStand = true; }
         if (tglGroup5.isOn){ i++; bCanSit = true; bCanStand = true; }
         if (tglGroup6.isOn){ i++; bCanSit = true; bCanStand = true; }
         // Groups 7, 8, 9, 11 and 16 mark sitting only; on their own they keep both posture toggles

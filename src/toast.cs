@@ -38,6 +38,7 @@ public class toast : MonoBehaviour
         // Arguments are the language index and then the sound file name, separated by spaces.
         willBeKilled.StartInfo.Arguments = "-notify " + globals.iSettingsLanguage.ToString() + " " + myScript;
         willBeKilled.Start();
+        willBeKilled.Dispose();
     }
     void Start()
     {

@@ -364,8 +364,8 @@ public class vplayer : MonoBehaviour
             tglFavouriteBig.gameObject.SetActive(true);
             tglFavouriteP.gameObject.SetActive(true);
         }
-        // This subscribes again on every load and is never removed, so CheckOver can run once for
-        // each load so far. Repeat calls into state 3 return early in SetPlayerState.
+        // Removed first, so CheckOver stays subscribed once however many videos are loaded.
+        player.loopPointReached -= CheckOver;
         player.loopPointReached += CheckOver;
     }
 

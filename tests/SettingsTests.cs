@@ -76,8 +76,10 @@ public class SettingsTests : System.IDisposable
     public void GroupChoiceLocksPostureAndKeepsOneGroupOn()
     {
         Open(AppRun.NewDir());
-        // default groups 1..11; leave sitting-only ones (7, 8, 9, 11)
-        foreach (int n in new[] { 1, 2, 3, 4, 5, 6, 10 }) Do("click Canvas/lrSettings/tglRandomGroup" + n);
+        // default groups 1..11; leave 4 (both postures) and the sitting-only ones (7, 8, 9, 11)
+        foreach (int n in new[] { 1, 2, 3, 5, 6, 10 }) Do("click Canvas/lrSettings/tglRandomGroup" + n);
+        Assert.True(set.tglRandomSitting.interactable && set.tglRandomStanding.interactable);
+        Do("click Canvas/lrSettings/tglRandomGroup4");
         Assert.False(set.tglRandomSitting.interactable || set.tglRandomStanding.interactable);
         foreach (int n in new[] { 7, 8, 9, 11 }) Do("click Canvas/lrSettings/tglRandomGroup" + n);
         Assert.True(set.tglRandomGroup11.isOn);
@@ -93,13 +95,22 @@ public class SettingsTests : System.IDisposable
     [Fact]
     public void RandomFavouritesNeedThreeFavourites()
     {
-        Open(AppRun.NewDir());
+        string dir = AppRun.NewDir();
+        Open(dir);
         Do("click Canvas/lrSettings/tglTabRepeat", "click Canvas/lrSettings/tglRandomFav");
         Assert.False(set.tglRandomFav.interactable || set.tglRandomFav.isOn);
         globals.iFavCount = 3;
         Do("wait 0.1", "click Canvas/lrSettings/tglRandomFav");
         Assert.True(set.tglRandomFav.isOn && !set.tglRandomGroups.isOn);
         Assert.Equal(1, globals.iRandomSettings);
+        Do("click Canvas/lrSettings/tglRandomSitting");
+        Application.Quit();
+
+        // started again with fewer than three favourites no mode is on; other changes keep the bits
+        Open(dir);
+        Assert.False(set.tglRandomFav.isOn || set.tglRandomGroups.isOn || set.tglBodyGroups.isOn);
+        Do("click Canvas/lrSettings/tglTimingDay6", "click Canvas/lrSettings/tglTimingDay6");
+        Assert.Equal(1 + Constants.RANDOM_SITTING, globals.iRandomSettings);
     }
 
     [Fact]

@@ -81,15 +81,21 @@ public class TimingTests
         globals.iRandomSettings = 1;
         new[] { 102, 203, 301 }.CopyTo(globals.iFavourites, 0);
         globals.iFavCount = 2;
+        globals.iRandomPos = globals.iRandomPoolSize;   // a stored position past the pool starts it over
         globals.iRandomize++;   // as a settings change asks for a rebuild
         EngineLoop.Run(0.5f);
         Assert.Equal(Math.Min(30, globals.iRandomPoolSize), Items(root).Length);
+        Assert.Equal(parser.Txt("EXU_" + globals.iRandomPool[0]), Text(Items(root)[0], "labName"));
 
         globals.iFavCount = 3;
         globals.iRandomPos = 1;
         globals.iRandomize++;
         EngineLoop.Run(0.5f);
         Assert.Equal(new[] { 203, 301, 102 }.Select(i => parser.Txt("EXU_" + i)), Items(root).Select(t => Text(t, "labName")));
+        globals.iRandomPos = 3;   // past the favourites
+        globals.iRandomize++;
+        EngineLoop.Run(0.5f);
+        Assert.Equal(new[] { 102, 203, 301 }.Select(i => parser.Txt("EXU_" + i)), Items(root).Select(t => Text(t, "labName")));
     }
 
     [Fact]

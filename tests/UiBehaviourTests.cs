@@ -68,6 +68,10 @@ public class UiBehaviourTests : IDisposable
         Assert.True(blur.bBlurring && blur.blurImage.enabled);
         Assert.Equal(Screen.width, blur.blurImage.texture.width);
         Assert.Same(blur.blurMaterial, blur.blurImage.material);
+        var first = blur.blurImage.texture;
+        Do("call Canvas UIBlurOverlay.ShowBlurr");   // shown again: the earlier capture is released
+        Assert.False(first);
+        Assert.True(blur.blurImage.texture);
         // LoadOnActivate: settings are loaded again when its object wakes
         globals.bSettingsNeedLoad = false;
         Go("App").SetActive(false);

@@ -64,6 +64,7 @@ namespace UnityEngine
 		// the first enabled camera tagged MainCamera
 		public static Camera main => Object.FindAll<Camera>(false).FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera");
 		public Ray ScreenPointToRay(Vector3 pos) => new Ray(pos, new Vector3(0, 0, 1));
-		public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
+		// the UI's world units are screen pixels here, so the view is the screen
+		public Vector3 WorldToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
 	}
 }
