@@ -87,10 +87,11 @@ public class DownloadAll : MonoBehaviour
             if (true == globals.bDownloadAll)
             {
                 Debug.Log("bDownloadAll");
-                // Downloads one at a time. Each file waits until doDownloadI leaves status 0, so
-                // an existing file that keeps status 0 would wait forever.
-                foreach (int i in DownloadPool)
+                // Downloads one at a time. Each file waits until doDownload or doDownloadI leaves
+                // status 0. By index, so exercises that DownloadGroup adds meanwhile are fetched too.
+                for (int n = 0; n < DownloadPool.Count; n++)
                 {
+                    int i = DownloadPool[n];
                     Debug.Log("bDownloadAll"+i.ToString());
                     dnlr.doDownload(i.ToString(),false);
                     while(0 == globals.iDownloadStatus)

@@ -14,8 +14,8 @@ public class FileDownloadWithProgress : MonoBehaviour
 
     public void DownloadFile(string sUrl, string sDestination)
     {
-        // Progress is preset before any bytes arrive.
-        globals.iDownloadProgress=100;
+        // Progress starts at 0 until bytes arrive.
+        globals.iDownloadProgress=0;
 
         _cts=new CancellationTokenSource();
         DownloadFileAsync(sUrl, sDestination, _cts.Token);
@@ -23,6 +23,7 @@ public class FileDownloadWithProgress : MonoBehaviour
 
     private async Task DownloadFileAsync(string url, string path, CancellationToken token)
     {
+        bool bWriting=false;
         try
         {
 
@@ -40,6 +41,7 @@ public class FileDownloadWithProgress : MonoBehaviour
                 using (var contentStream = await response.Content.ReadAsStreamAsync())
                 using (var fileStream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None, 819200, true))
                 {
+                    bWriting=true;
                     var buffer = new byte[819200];
                     long totalRead = 0;
                     int bytesRead;
@@ -69,8 +71,12 @@ public class FileDownloadWithProgress : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogError("Download failed: " + e.Message);
+            globals.iDownloadStatus=2;
+            // The file opened for writing holds only part of the download.
+            if (bWriting) File.Delete(path);
         }
-        if (_cts != null && !_cts.IsCancellationRequested)
+        // Only this download's own source: a later download may have replaced _cts.
+        if (_cts != null && !_cts.IsCancellationRequested && _cts.Token == token)
         {
             _cts.Cancel();
             _cts.Dispose();

@@ -100,15 +100,15 @@ public class downloader : MonoBehaviour
     {
         txtNetworkError.text = "";
         // The status is reset to 0 (busy). DownloadAll waits until doDownloadI sets it to 1 (done
-        // or aborted) or 2 (failed). If the file already exists, the status stays 0.
+        // or aborted) or 2 (failed). If the file already exists, it is set to 1 at once.
         globals.iDownloadStatus = 0;
-        string sFilename = globals.sDataPath + "/" + sFile;
+        // The name as doDownloadI saves it, with GetFileExtension appended.
+        string sFilename = globals.sDataPath + "/" + sFile + globals.GetFileExtension();
         print(sFilename);
-        // Checks the name without an extension, while doDownloadI saves with GetFileExtension
-        // appended.
         if (File.Exists(sFilename))
         {
             print("found");
+            globals.iDownloadStatus = 1;
             return 2;
         }
         else
@@ -146,8 +146,7 @@ public class downloader : MonoBehaviour
         string sMediaServerUrl;
         int iRetryCount = 3;
 
-        // Up to 3 attempts. A success sets the count to 0 to stop the loop. A user abort does not,
-        // so the remaining attempts still run.
+        // Up to 3 attempts. A success or a user abort sets the count to 0 to stop the loop.
         while (iRetryCount-- > 0)
         {
             txtNetworkError.text = "";
@@ -184,6 +183,7 @@ public class downloader : MonoBehaviour
                     if (bUserAbort)
                     {
                         globals.iDownloadStatus = 1;
+                        iRetryCount = 0;
                     }
                     else
                     {

@@ -100,7 +100,7 @@ public class favourite_Icon : MonoBehaviour
         // or per-file state.
         if(1999==exNumber)
         {
-            if(globals.AllFilesDownloaded() || globals.bDownloadAll)
+            if(globals.AllFilesDownloaded())
             {
                 gameObject.SetActive(false); // Disable possible old stuff on start menu screens from previus lanuch
             }

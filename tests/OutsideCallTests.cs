@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -147,6 +148,26 @@ public class OutsideCallTests : IDisposable
         Assert.Equal(300000, new FileInfo(sFile).Length);
         Assert.Equal(100, globals.iDownloadProgress);
         Assert.Equal(iChanges + 1, globals.iExIconChanges);
+    }
+
+    [Fact]
+    public void BrokenDownloadIsReportedAndItsPartDeleted()
+    {
+        // the connection closes after 4 of the 1000 bytes announced
+        var tcp = new TcpListener(IPAddress.Loopback, 0);
+        tcp.Start();
+        Task.Run(() =>
+        {
+            using var so = tcp.AcceptSocket();
+            so.Receive(new byte[4096]);
+            so.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 1000\r\n\r\npart"));
+        });
+        string sFile = Path.Combine(AppRun.NewDir(), "ex101.mp4");
+        globals.iDownloadStatus = 0;
+        new GameObject("App").AddComponent<FileDownloadWithProgress>().DownloadFile("http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/ex101.mp4", sFile);
+        Assert.True(SpinWait.SpinUntil(() => globals.iDownloadStatus == 2, 30000));
+        Assert.False(File.Exists(sFile));
+        tcp.Stop();
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Net;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,6 +31,31 @@ public class ProgramsTests
 
     internal static Transform[] Tiles() => root.transform.Find(S + "Scroll/Content").Cast<Transform>()
         .Where(t => t.gameObject.activeSelf && t.GetComponent<exIcon>()).ToArray();
+
+    // the stand-in media, each answered after a second, so a download is still open when the user leaves
+    static string SlowMedia()
+    {
+        string url = AppRun.Closed();
+        var l = new HttpListener();
+        l.Prefixes.Add(url + "/");
+        l.Start();
+        Task.Run(async () =>
+        {
+            while (true)
+            {
+                var c = await l.GetContextAsync();
+                _ = Task.Run(() =>
+                {
+                    Thread.Sleep(1000);
+                    string f = ServerFile("media/" + Path.GetFileName(c.Request.Url.AbsolutePath));
+                    c.Response.StatusCode = File.Exists(f) ? 200 : 404;
+                    try { if (File.Exists(f)) c.Response.OutputStream.Write(File.ReadAllBytes(f)); c.Response.Close(); } catch (HttpListenerException) { }
+                });
+            }
+        });
+        return url;
+    }
+
     static bool On(Transform t, string child) => t.Find(child).gameObject.activeSelf;
     static void Click(string path) => Assert.Equal("", HostConsole.Do("click " + path));
 
@@ -81,6 +107,7 @@ public class ProgramsTests
         string dir = AppRun.NewDir();
         Start(dir, false);
         File.Copy(ServerFile("media/ex102.mp4"), dir + "/102.mp4");
+        Assert.Equal(2, root.transform.Find("App").GetComponent<downloader>().doDownload("102"));   // found, not fetched again
         Select(globals.eMainState.ePrograms);
 
         var tiles = Tiles();
@@ -117,6 +144,36 @@ public class ProgramsTests
         Assert.True(EngineLoop.RunUntil(() => !globals.bDownloadAll, 10));
         EngineLoop.Run(5);
         Assert.True(new[] { 301, 302, 303 }.Count(i => File.Exists($"{dir}/{i}.mp4")) < 3);
+    }
+
+    [Fact]
+    public void LeavingDuringADownloadFetchesItNoMore()
+    {
+        string dir = AppRun.NewDir();
+        Start(dir, true);
+        Select(globals.eMainState.ePrograms);
+        Click(S + "goGroups/tglGroup3");
+        globals.sServerUrl = SlowMedia();
+        Tiles()[3].GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Run(0.5f);
+        Select(globals.eMainState.eTiming);
+        EngineLoop.Run(5);
+        Assert.False(File.Exists(dir + "/301.mp4"));
+    }
+
+    [Fact]
+    public void AGroupAddedDuringADownloadAllIsFetchedToo()
+    {
+        string dir = AppRun.NewDir();
+        Start(dir, true);
+        Select(globals.eMainState.ePrograms);
+        Click(S + "goGroups/tglGroup2");
+        Tiles()[3].GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Run(0.5f);
+        Click(S + "goGroups/tglGroup3");
+        root.transform.Find("App").GetComponent<DownloadAll>().DownloadGroup();
+        Assert.True(EngineLoop.RunUntil(() => !globals.bDownloadAll, 30));
+        Assert.All(new[] { 201, 202, 203, 301, 302, 303 }, i => Assert.True(File.Exists($"{dir}/{i}.mp4")));
     }
 
     [Fact]
