@@ -1163,14 +1163,16 @@ public class dbUser: MonoBehaviour
             if (wwwx.result == UnityWebRequest.Result.ConnectionError)
             {
                 Debug.Log(wwwx.error);
+                wwwx.Dispose();
             }
             else
             {
                 jsondata = wwwx.downloadHandler.text;
+                wwwx.Dispose();
                 // The reply must start with "OK" followed by one separator character and the last
-                // id the server already holds; anything else skips this round and retries after
-                // the 30 s wait. Substring(0, 2) throws on a reply shorter than two characters.
-                if ("OK" == jsondata.Substring(0, 2))
+                // id the server already holds; anything else, a shorter reply included, skips this
+                // round and retries after the 30 s wait.
+                if (jsondata.Length > 2 && "OK" == jsondata.Substring(0, 2))
                 {
                     Debug.Log("LastView succeed:" + jsondata);
                     // If the remainder does not parse, iLastView is 0 and every completed view is
@@ -1219,6 +1221,7 @@ public class dbUser: MonoBehaviour
                             Debug.Log("Upload failed!:" + jsondata);
                         }
                     }
+                    wwwx.Dispose();
                 }
                 // After a round that reached the server, the next one starts three hours later (3
                 // * 60 * 60 = 10800 s) plus the 30 s wait at the loop head.

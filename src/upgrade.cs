@@ -43,7 +43,7 @@ public class upgrade : MonoBehaviour {
 		platform=globals.GetPlatform();
 		url=globals.ServerUrl("https://updates.example/latest/"+version+"_"+platform+".txt");
 		Debug.Log(url);
-		UnityWebRequest www = UnityWebRequest.Get(url);
+		using UnityWebRequest www = UnityWebRequest.Get(url);
 		www.timeout=5;
 		yield return www.Send();
         if (www.isNetworkError || www.isHttpError) {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,6 +45,42 @@ public class ReportingTests : IDisposable
         StatisticsTests.Get<dbUser>("Db").LogView(101, 1);
         EngineLoop.Run(60);
         Assert.Equal("OK:0:0:0", Users(lic, "-"));
+    }
+
+    [Fact]
+    public void ViewsUploadAfterAnErrorOrAShortAnswer()
+    {
+        // asked for the last stored view, the server first fails with an empty answer, then answers one character
+        string[] answers = { "", "K", "OK:0" };
+        int iAsked = 0;
+        bool bUploaded = false;
+        string url = AppRun.Closed();
+        var l = new HttpListener();
+        l.Prefixes.Add(url + "/");
+        l.Start();
+        Task.Run(() =>
+        {
+            while (true)
+            {
+                var c = l.GetContext();
+                string text = c.Request.RawUrl.Contains("/get_ref/") ? answers[Math.Min(iAsked++, 2)] : "OK";
+                bUploaded |= c.Request.RawUrl.Contains("/upload/");
+                c.Response.StatusCode = text == "" ? 500 : 200;
+                c.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes(text));
+                c.Response.Close();
+            }
+        });
+        try
+        {
+            StatisticsTests.Start(true);
+            globals.sServerUrl = url;
+            globals.sSettingsLicCode = Lic();
+            globals.sDepartment = "Sales";
+            StatisticsTests.Get<dbUser>("Db").LogView(101, 1);
+            Assert.True(EngineLoop.RunUntil(() => bUploaded, 150));
+            Assert.Equal(3, iAsked);
+        }
+        finally { l.Close(); }
     }
 
     // company licensing with a reporting address, last upload that many seconds ago; the first check is at 50 s
