@@ -406,10 +406,6 @@ public class statistics : MonoBehaviour
         {
             UnityEngine.Debug.Log(www.error);
             iDownloadStatus = 2;
-            // The old file is reopened, since DownloadCompanyReport closed it.
-            dbCompany.Init();
-
-            btnSearch.enabled = true;
         }
         else
         {
@@ -417,12 +413,12 @@ public class statistics : MonoBehaviour
             File.WriteAllBytes(Application.persistentDataPath + "/company.db", www.bytes);
             UnityEngine.Debug.Log("Download compleed");
             iDownloadStatus = 3;
-            // On success the database is reopened only after the new file is written, since
-            // DownloadCompanyReport closed it first.
-            dbCompany.Init();
-
-            btnSearch.enabled = true;
         }
+        // The database, new or old, is reopened only after any new file is written, since
+        // DownloadCompanyReport closed it first.
+        dbCompany.Init();
+
+        btnSearch.enabled = true;
     }
 
     // Ждем полсекунды
