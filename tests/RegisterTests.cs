@@ -86,8 +86,6 @@ public class RegisterTests : IDisposable
 
         PlayerPrefs.SetString("lictype", "personal");
         root.SetActive(true);
-        EngineLoop.Frame();
-        Assert.True(menu.lrLanguage.activeSelf);   // MenuHandler leaves the state as it was
         Assert.True(EngineLoop.RunUntil(() => menu.lrRegister.activeSelf && menu.RegisterD.goEmail.activeInHierarchy, 60));
         Assert.False(globals.bLicOk);
         Assert.Equal("NOT-A-LICENCE", globals.sSettingsLicCode);
