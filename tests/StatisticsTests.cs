@@ -104,7 +104,8 @@ public class StatisticsTests : IDisposable
         Select(5);
         Get<Button>(S + "goHrField2/btnDownload").onClick.Invoke();
         Assert.False(Get<Button>(S + "btnSearch").enabled);   // frames go on while it downloads
-        Assert.True(EngineLoop.RunUntil(() => Get<Button>(S + "btnSearch").enabled, 30));
+        EngineLoop.Run(0.5f);   // a user's short wait: the local download has landed by then
+        Assert.True(Get<Button>(S + "btnSearch").enabled);
         On("goHrField2/tglHrCompany");
         Assert.Equal("2", Text("labTotal"));
         Assert.Equal("1", Text("UserCount/labUsers"));

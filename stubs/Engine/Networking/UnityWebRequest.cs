@@ -103,7 +103,8 @@ namespace UnityEngine.Networking
 		public Result result { get; private set; } = Result.InProgress;
 		public bool isNetworkError => result == Result.ConnectionError;
 		public bool isHttpError => result == Result.ProtocolError;
-		public bool isDone => done;
+		// a script polling a request still in flight marks the frame as waiting, as a yield on it does
+		public bool isDone { get { if (!done) EngineLoop.ioWaiting = true; return done; } }
 		public string error { get; private set; }
 		public long responseCode { get; private set; }
 		public ulong downloadedBytes => (ulong)Interlocked.Read(ref received);

@@ -111,7 +111,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		// while a coroutine waits on I/O, an async method is open or a continuation is due, a frame takes
+		// while a coroutine waits on I/O or a script polls a request in flight, an async method is open or a continuation is due, a frame takes
 		// its real time, as in Unity, so real answers arrive at the simulated time they would
 		static void Breathe(float dt) { if (ioWaiting || context.Busy) Thread.Sleep((int)(dt * 1000)); }
 
