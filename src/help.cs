@@ -54,7 +54,7 @@ public class help : MonoBehaviour
     private void SetPrevNextStatus()
     {
         bool bShowArrows = false; //show arrows only for fav programs page
-        if ((3 == globals.iProgramState) && (goProgramsFavourites.activeSelf))
+        if (((int)globals.eMainState.ePrograms == globals.iProgramState) && (goProgramsFavourites.activeSelf))
         {
             bShowArrows = true;
         }
@@ -99,7 +99,7 @@ public class help : MonoBehaviour
         }
 
 
-        if (3 == globals.iProgramState)
+        if ((int)globals.eMainState.ePrograms == globals.iProgramState)
         {
             bActive = goProgramsFavourites.activeSelf;
             if (bActive)
@@ -128,7 +128,7 @@ public class help : MonoBehaviour
             ResetPageAndUpdateArrows();
             return;
         }
-        if (5 == globals.iProgramState)
+        if ((int)globals.eMainState.eStatistics == globals.iProgramState)
         {
             if (goStatistics.activeSelf)
             {
@@ -148,7 +148,7 @@ public class help : MonoBehaviour
             }
 
         }
-        if (2 == globals.iProgramState) //settings
+        if ((int)globals.eMainState.eSettings == globals.iProgramState) //settings
         {
             if (globals.Orientation == DeviceOrientation.Portrait)
             {
