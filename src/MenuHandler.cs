@@ -67,7 +67,7 @@ public class MenuHandler : MonoBehaviour
     /// </summary>
     static bool WantsToQuit()
     {
-        globals.iProgramState = 11;
+        globals.iProgramState = (int)globals.eMainState.eExiting;
         return true;
     }
 
@@ -166,7 +166,7 @@ public class MenuHandler : MonoBehaviour
 
     void OnApplicationQuit()
     {
-        globals.iProgramState = 11;
+        globals.iProgramState = (int)globals.eMainState.eExiting;
     }
 
     void Start()
@@ -231,7 +231,7 @@ public class MenuHandler : MonoBehaviour
             dialog d = GetDialog();
             if (d!=null && !d.Status())
             {
-                globals.iProgramState = 11;
+                globals.iProgramState = (int)globals.eMainState.eExiting;
                 bProgramsWantsToQuit = true;
             }
         }
@@ -248,7 +248,7 @@ public class MenuHandler : MonoBehaviour
         // panel logic, on every frame.
         if (1 == PlayerPrefs.GetInt("AccountDeleted", 0))
         {
-            globals.iProgramState = 12;
+            globals.iProgramState = (int)globals.eMainState.eAccountDeleted;
             txtAccountDeleted.text 
                 = parser.Txt("_ACCOUNT_DELETED_CLEAN");
             goAccountDeleted.SetActive(true);

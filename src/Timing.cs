@@ -24,7 +24,7 @@ public class timing : MonoBehaviour
     /// </summary>
     static bool WantsToQuit()
     {
-        globals.iProgramState = 11;
+        globals.iProgramState = (int)globals.eMainState.eExiting;
         return true;
     }
 
@@ -82,7 +82,7 @@ public class timing : MonoBehaviour
     {
         if (bWantsToQuit && false == myDialog.Status())
         {
-           globals.iProgramState = 11;
+           globals.iProgramState = (int)globals.eMainState.eExiting;
             bProgramsWantsToQuit = true;
         }
 

@@ -53,7 +53,7 @@ public class dialog : MonoBehaviour
         globals.bSilentQuit = true;
         bDisplaying = false;
         goDialog.SetActive(false);
-        globals.iProgramState = 11;
+        globals.iProgramState = (int)globals.eMainState.eExiting;
         Application.Quit();
     }
 }

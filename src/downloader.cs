@@ -310,7 +310,7 @@ public class downloader : MonoBehaviour
     private void Update()
     {
         // Only page 3 may run batch downloads. Leaving it cancels them through progressHandler.
-        if ((true == isDownload) && (globals.iProgramState != 3))
+        if ((true == isDownload) && (globals.iProgramState != (int)globals.eMainState.ePrograms))
         {
             //Stop media downloading if user change page.
             globals.bDownloadAll = false;
