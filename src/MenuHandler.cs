@@ -53,8 +53,8 @@ public class MenuHandler : MonoBehaviour
     bool bLocalInit = true;
 
     /// <summary>
-    /// Registered before any scene loads, so the quit hook is in place even if this component never
-    /// starts.
+    /// Registered once the first scene has loaded, so the quit hook is in place even if this component
+    /// never starts.
     /// </summary>
     [RuntimeInitializeOnLoadMethod]
     static void RunOnStart()
