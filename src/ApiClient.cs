@@ -24,9 +24,9 @@ public class ApiClient
     /// </summary>
     private static string MakeSignature(string timestamp, string nonce, string json)
     {
-        string back = timestamp + "." + nonce + "." + json;
+        string signed = timestamp + "." + nonce + "." + json;
         var key      = Encoding.UTF8.GetBytes(API_SECRET);
-        var message  = Encoding.UTF8.GetBytes(back);
+        var message  = Encoding.UTF8.GetBytes(signed);
         using var hmac = new HMACSHA256(key);
         return BitConverter.ToString(hmac.ComputeHash(message)).Replace("-", "").ToLowerInvariant();
     }    

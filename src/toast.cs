@@ -9,36 +9,36 @@ public class toast : MonoBehaviour
     float alerttime;
     void Notify()
     {
-        string myScript = "";
+        string sSound = "";
 
         // Values outside 0 to 4 leave the sound argument empty, the same as case 1.
         switch (globals.iNotificationSound)
         {
             case 0:
-                myScript = "mute.wav";
+                sSound = "mute.wav";
                 break;
             case 1:
-                myScript = "";
+                sSound = "";
                 break;
             case 2:
-                myScript = "waves.wav";
+                sSound = "waves.wav";
                 break;
             case 3:
-                myScript = "birds.wav";
+                sSound = "birds.wav";
                 break;
             case 4:
-                myScript = "whistle.wav";
+                sSound = "whistle.wav";
                 break;
         }
 
         string toastLauncher = Application.dataPath + "/../breaklauncher.exe";
         UnityEngine.MonoBehaviour.print(toastLauncher);
-        Process willBeKilled = new Process();
-        willBeKilled.StartInfo.FileName = toastLauncher;
+        Process notifier = new Process();
+        notifier.StartInfo.FileName = toastLauncher;
         // Arguments are the language index and then the sound file name, separated by spaces.
-        willBeKilled.StartInfo.Arguments = "-notify " + globals.iSettingsLanguage.ToString() + " " + myScript;
-        willBeKilled.Start();
-        willBeKilled.Dispose();
+        notifier.StartInfo.Arguments = "-notify " + globals.iSettingsLanguage.ToString() + " " + sSound;
+        notifier.Start();
+        notifier.Dispose();
     }
     void Start()
     {

@@ -14,7 +14,7 @@ public class uploader : MonoBehaviour
 
     IEnumerator Upload()
     {
-        int i = 0;
+        int iLastUpload = 0;
         // The file name must match the name sent in the form below.
         string sFile = Application.persistentDataPath + "/user2.db";
 
@@ -29,10 +29,10 @@ public class uploader : MonoBehaviour
                 // count as unset.
                 if (string.IsNullOrEmpty(globals.sDepartments) || globals.sDepartments.Length < 3)
                 {
-                    i = globals.iReportUpload;
+                    iLastUpload = globals.iReportUpload;
                     // This compares epoch seconds: 60*60*4 = 14400, so the upload runs only when
                     // more than 4 hours have passed since iReportUpload.
-                    if ((globals.GetEpoch() - (60 * 60 * 4)) > i) // upload every 4 hours
+                    if ((globals.GetEpoch() - (60 * 60 * 4)) > iLastUpload) // upload every 4 hours
                     {
                         string srv = "https://" + globals.sReporting;
                         Debug.Log("reporting server:" + srv);
