@@ -84,8 +84,7 @@ public class HttpClientRequest : IDisposable
 
     public static HttpClientRequest Get(string url)
     {
-        var requestCls = new HttpClientRequest(url, HttpMethod.Get);
-        return requestCls;
+        return new HttpClientRequest(url, HttpMethod.Get);
     }
 
     public static HttpClientRequest Post(string url, WWWForm form)
@@ -102,8 +101,7 @@ public class HttpClientRequest : IDisposable
                 postContent.Headers.TryAddWithoutValidation(header.Key, header.Value);
             }
         }
-        var requestCls = new HttpClientRequest(url, HttpMethod.Post, postContent);
-        return requestCls;
+        return new HttpClientRequest(url, HttpMethod.Post, postContent);
     }
 
     public static HttpClientRequest Post(string url, List<IMultipartFormSection> formData)
@@ -127,8 +125,7 @@ public class HttpClientRequest : IDisposable
 
         }
 
-        var requestCls = new HttpClientRequest(url, HttpMethod.Post, content);
-        return requestCls;
+        return new HttpClientRequest(url, HttpMethod.Post, content);
     }
 
     #endregion

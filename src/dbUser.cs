@@ -910,7 +910,7 @@ public class dbUser: MonoBehaviour
         int iCount = 0;
 
         // Start is inclusive here, unlike the other counters, which exclude lBegin.
-        sSql = "select count(*) as exCount from tbl_views WHERE timestamp>=" + lBegin.ToString().ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1";
+        sSql = "select count(*) as exCount from tbl_views WHERE timestamp>=" + lBegin.ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1";
         var sqlQuery = dbManager.QueryGeneric(sSql);
 
         foreach (SimpleDataRow s in sqlQuery.rows)
@@ -924,7 +924,7 @@ public class dbUser: MonoBehaviour
         string sSql = "";
         int iCount = 0;
 
-        sSql = "select count(*) as exCount from tbl_views WHERE timestamp>" + lBegin.ToString().ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1";
+        sSql = "select count(*) as exCount from tbl_views WHERE timestamp>" + lBegin.ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1";
         var sqlQuery = dbManager.QueryGeneric(sSql);
 
         foreach (SimpleDataRow s in sqlQuery.rows)
@@ -939,7 +939,7 @@ public class dbUser: MonoBehaviour
         string sSql = "";
         int iCount = 0;
 
-        sSql = "select count(distinct userkey) as usercount from tbl_views WHERE timestamp>" + lBegin.ToString().ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1";
+        sSql = "select count(distinct userkey) as usercount from tbl_views WHERE timestamp>" + lBegin.ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1";
         var sqlQuery = dbManager.QueryGeneric(sSql);
 
         foreach (SimpleDataRow s in sqlQuery.rows)
@@ -954,7 +954,7 @@ public class dbUser: MonoBehaviour
         string sSql = "";
         int iCount = 0;
 
-        sSql = "select count(*) as days from (select distinct  strftime('%Y-%m-%d',date(timestamp,'unixepoch')) from tbl_views WHERE timestamp>" + lBegin.ToString().ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1)";
+        sSql = "select count(*) as days from (select distinct  strftime('%Y-%m-%d',date(timestamp,'unixepoch')) from tbl_views WHERE timestamp>" + lBegin.ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1)";
         var sqlQuery = dbManager.QueryGeneric(sSql);
 
         foreach (SimpleDataRow s in sqlQuery.rows)
@@ -969,7 +969,7 @@ public class dbUser: MonoBehaviour
         string sSql = "";
         int iCount = 0;
 
-        sSql = "select count(*) as excount from tbl_views WHERE timestamp>" + lBegin.ToString().ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1";
+        sSql = "select count(*) as excount from tbl_views WHERE timestamp>" + lBegin.ToString() + " AND timestamp<" + lEnd.ToString() + "  and status=1";
         var sqlQuery = dbManager.QueryGeneric(sSql);
 
         foreach (SimpleDataRow s in sqlQuery.rows)
@@ -1025,7 +1025,7 @@ public class dbUser: MonoBehaviour
 
         // The video column is replaced by a constant 0, so only the timestamp and status of each
         // completed view leave the device.
-        sSql = "select timestamp, 0 as video, status from tbl_views WHERE timestamp>" + lBegin.ToString().ToString() + " AND status=1 ORDER BY timestamp";
+        sSql = "select timestamp, 0 as video, status from tbl_views WHERE timestamp>" + lBegin.ToString() + " AND status=1 ORDER BY timestamp";
         Debug.Log(sSql);
         var sqlQuery = dbManager.QueryGeneric(sSql);
         

@@ -205,7 +205,6 @@ public class downloader : MonoBehaviour
                     sEx = globals.GetFileExtension();
                     string sFilename = globals.sDataPath + "/" + sFile + sEx;
                     Debug.Log(sFilename);
-                    ulong iLen = request.downloadedBytes;
                     // The whole file is held in memory and then written in one go.
                     File.WriteAllBytes(sFilename, request.downloadHandler.data);
                     print(sFilename);
