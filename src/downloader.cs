@@ -205,7 +205,6 @@ public class downloader : MonoBehaviour
                     sEx = globals.GetFileExtension();
                     string sFilename = globals.sDataPath + "/" + sFile + sEx;
                     Debug.Log(sFilename);
-                    ulong iLen = request.downloadedBytes;
                     // The whole file is held in memory and then written in one go.
                     File.WriteAllBytes(sFilename, request.downloadHandler.data);
                     print(sFilename);
@@ -310,7 +309,7 @@ public class downloader : MonoBehaviour
     private void Update()
     {
         // Only page 3 may run batch downloads. Leaving it cancels them through progressHandler.
-        if ((true == isDownload) && (globals.iProgramState != 3))
+        if ((true == isDownload) && (globals.iProgramState != (int)globals.eMainState.ePrograms))
         {
             //Stop media downloading if user change page.
             globals.bDownloadAll = false;
