@@ -138,7 +138,7 @@ public class departments : MonoBehaviour {
             tgl = goItem.transform.GetComponent<Toggle>();
             // Returns the path of the first toggle that is on. With no toggle on, this returns "",
             // and Click then only rebuilds the top level.
-            if ((bool)tgl.isOn)
+            if (tgl.isOn)
             {
                 return goItem.transform.Find("Path").GetComponent<TextMeshProUGUI>().text;
             }

@@ -361,12 +361,12 @@ public class statistics : MonoBehaviour
         {
             // Return value is not used.
             dbCompany.QueryTotalDays(globals.ToUnixTime(dBegin_), globals.ToUnixTime(dEnd_));
-            iTotal = (int)dbCompany.QueryTotalCount(globals.ToUnixTime(dBegin_), globals.ToUnixTime(dEnd_));
+            iTotal = dbCompany.QueryTotalCount(globals.ToUnixTime(dBegin_), globals.ToUnixTime(dEnd_));
         }
         else
         {
             db.QueryTotalDays(globals.ToUnixTime(dBegin_), globals.ToUnixTime(dEnd_));
-            iTotal = (int)db.QueryTotalCount(globals.ToUnixTime(dBegin_), globals.ToUnixTime(dEnd_));
+            iTotal = db.QueryTotalCount(globals.ToUnixTime(dBegin_), globals.ToUnixTime(dEnd_));
         }
 
         labTotal.text = iTotal.ToString();
@@ -496,7 +496,7 @@ public class statistics : MonoBehaviour
     // Запрос статистики
     private IEnumerator GetCompanyReport2(string sDepartment)
     {
-        DateTime    d, dBegin, dEnd;
+        DateTime    d;
         string url;
         Dictionary<string,string> dic;
 
