@@ -100,16 +100,16 @@ public class departments : MonoBehaviour {
                 globals.sDepartment = sSelected;
                 globals.bPrefsNeedSave = true;
             }
-            // Returns to Settings (5) if that is where the user came from, otherwise to the Menu
-            // (2).
-            if (5 == globals.iProgramStateLast)
+            // Returns to Statistics (5) if that is where the user came from, otherwise to Settings
+            // (2), which shows the main menu.
+            if ((int)globals.eMainState.eStatistics == globals.iProgramStateLast)
             {
-                globals.iProgramState = 5; //Settings
+                globals.iProgramState = (int)globals.eMainState.eStatistics;
             }
             else
             {
                 //Clearnecessary states
-                globals.iProgramState = 2; //Menu
+                globals.iProgramState = (int)globals.eMainState.eSettings; //Menu
             }
         }
     }
@@ -163,7 +163,7 @@ public class departments : MonoBehaviour {
             if (apiTask.IsFaulted || apiTask.IsCanceled)
             {
                 Debug.LogError(apiTask.Exception?.GetBaseException().Message ?? "Unknown error");
-                globals.iProgramState = 2;
+                globals.iProgramState = (int)globals.eMainState.eSettings;
                 yield break;
             }
             deps = ExtractDepartmentText(apiTask.Result);
@@ -180,7 +180,7 @@ public class departments : MonoBehaviour {
             {
                 globals.sDepartments = "-";
                 globals.bPrefsNeedSave = true;
-                globals.iProgramState = 2;
+                globals.iProgramState = (int)globals.eMainState.eSettings;
             }
         }
     }

@@ -197,7 +197,7 @@ public class statistics : MonoBehaviour
     public void Search()
     {
         // Queries run only while the statistics state (5) is active.
-        if (5 != globals.iProgramState)
+        if ((int)globals.eMainState.eStatistics != globals.iProgramState)
         {
             return;
         }
@@ -783,11 +783,11 @@ public class statistics : MonoBehaviour
         // Makes the department list reload when the registration screen opens.
         globals.bInitDepartments = false;
 
-        globals.iProgramStateLast = 5;
+        globals.iProgramStateLast = (int)globals.eMainState.eStatistics;
         Register.StateChange(5);
 
         // Set after StateChange, so the screen reopens at state 5 when returning.
-        globals.iProgramState = 1;
+        globals.iProgramState = (int)globals.eMainState.eRegister;
     }
 
     public void changeDepartmentSearch()
@@ -795,10 +795,10 @@ public class statistics : MonoBehaviour
         globals.bInitDepartments = false;
         globals.bDepartmentSearch = true;
 
-        globals.iProgramStateLast = 5;
+        globals.iProgramStateLast = (int)globals.eMainState.eStatistics;
         Register.StateChange(5);
 
-        globals.iProgramState = 1;
+        globals.iProgramState = (int)globals.eMainState.eRegister;
     }
 
     // Update is called once per frame
@@ -814,7 +814,7 @@ public class statistics : MonoBehaviour
 
         if (globals.iProgramState != iProgramStatePrev)
         {
-            if (5 == globals.iProgramState)
+            if ((int)globals.eMainState.eStatistics == globals.iProgramState)
             {
                 // Entering the statistics screen reruns the first default query.
                 globals.bFirstQueryDone = false;
@@ -868,7 +868,7 @@ public class statistics : MonoBehaviour
         }
 
         // First query on entry: weekly scale, personal data, run after a half-second delay.
-        if ((5 == globals.iProgramState) && (false == globals.bFirstQueryDone))
+        if (((int)globals.eMainState.eStatistics == globals.iProgramState) && (false == globals.bFirstQueryDone))
         {
             tglScaleWeek.isOn = true;
             SetScale();
