@@ -101,7 +101,7 @@ public class departments : MonoBehaviour {
                 globals.bPrefsNeedSave = true;
             }
             // Returns to Statistics (5) if that is where the user came from, otherwise to Settings
-            // (2), which shows the main menu.
+            // (2).
             if ((int)globals.eMainState.eStatistics == globals.iProgramStateLast)
             {
                 globals.iProgramState = (int)globals.eMainState.eStatistics;
