@@ -151,7 +151,7 @@ public class playlist : MonoBehaviour
 	public void Randomize()
 	{
 		// add randomness to play list, using pool
-		bool isOnline = !ServiceConnectionManager.Instance.IsServiceAvailable;
+		bool isOffline = !ServiceConnectionManager.Instance.IsServiceAvailable;
 		// Start offset into the source list; the pool rotates from here and wraps around.
 		iRandomPos = globals.iRandomPos;
 
@@ -169,21 +169,21 @@ public class playlist : MonoBehaviour
 				globals.iRandomPos = 0;
 				iRandomPos = 0;
 			}
-			int iProblem = iRandomPos;
+			int iSourcePos = iRandomPos;
 			int iPoolHere = 0;
 			// One pass over the favourites. Skipped ids shrink the pool: with 5 favourites and
 			// offset 3 the order is 3,4,0,1,2.
 			for (int iIndex = 0; iPoolHere < globals.iFavCount && iIndex < globals.iFavCount; iIndex++)
 			{
-				int exercise = globals.iFavourites[iProblem];
-				if (!isOnline || globals.DownloadCheck(exercise))
+				int exercise = globals.iFavourites[iSourcePos];
+				if (!isOffline || globals.DownloadCheck(exercise))
 				{
 					iPool[iPoolHere++] = exercise;
 				}
-				iProblem++;
-				if (iProblem >= globals.iFavCount)
+				iSourcePos++;
+				if (iSourcePos >= globals.iFavCount)
 				{
-					iProblem = 0;
+					iSourcePos = 0;
 				}
 			}
 			iPoolSize = iPoolHere;
@@ -196,7 +196,7 @@ public class playlist : MonoBehaviour
 				globals.iRandomPos = 0;
 				iRandomPos = 0;
 			}
-			int iProblem = iRandomPos;
+			int iSourcePos = iRandomPos;
 			int iPoolHere = 0;
 			// At most 30 items; a negative pool size counts as 0.
 			int iMaxPoolSize = Math.Min(30, Math.Max(0, globals.iRandomPoolSize));
@@ -204,15 +204,15 @@ public class playlist : MonoBehaviour
 
 			for (int iIndex = 0; iPoolHere < iMaxPoolSize && iIndex < globals.iRandomPoolSize; iIndex++) // max 30 items
 			{
-				int exercise = globals.iRandomPool[iProblem];
-				if (!isOnline || globals.DownloadCheck(exercise))
+				int exercise = globals.iRandomPool[iSourcePos];
+				if (!isOffline || globals.DownloadCheck(exercise))
 				{
 					iPool[iPoolHere++] = exercise;
 				}
-				iProblem++;
-				if (iProblem >= globals.iRandomPoolSize)
+				iSourcePos++;
+				if (iSourcePos >= globals.iRandomPoolSize)
 				{
-					iProblem = 0;
+					iSourcePos = 0;
 				}
 			}
 			iPoolSize = iPoolHere;
@@ -222,7 +222,7 @@ public class playlist : MonoBehaviour
 
 
 		// Check if we have at least one item, auto add intro if empty
-		if (isOnline && iPoolSize == 0)
+		if (isOffline && iPoolSize == 0)
 		{
 			iPool[0] = 0; // Add intro video
 			iPoolSize = 1;
