@@ -1007,7 +1007,7 @@ public class settings : MonoBehaviour
 
         // The old mask is kept so iRandomPos resets only when the selection actually differs.
         // Re-saving unchanged toggles keeps the current position.
-        int iBodyGroupsContented = globals.iSettingsBodyGroups;
+        int iBodyGroupsOld = globals.iSettingsBodyGroups;
         globals.iSettingsBodyGroups = 0;
         if (tglBodySit.isOn)
             globals.iSettingsBodyGroups += 1;
@@ -1032,10 +1032,10 @@ public class settings : MonoBehaviour
         if (tglBodyGroup9.isOn)
             globals.iSettingsBodyGroups += 1024;
 
-        if (iBodyGroupsContented != globals.iSettingsBodyGroups) globals.iRandomPos = 0;
+        if (iBodyGroupsOld != globals.iSettingsBodyGroups) globals.iRandomPos = 0;
 
         // Same rule as body groups: reset iRandomPos only on a real change in the mask.
-        int iSettingsRandomGroupsContented = globals.iSettingsRandomGroups;
+        int iSettingsRandomGroupsOld = globals.iSettingsRandomGroups;
         globals.iSettingsRandomGroups = 0;
         if (tglRandomGroup1.isOn)
             globals.iSettingsRandomGroups += 1;
@@ -1070,7 +1070,7 @@ public class settings : MonoBehaviour
         if (tglRandomGroup16.isOn)
             globals.iSettingsRandomGroups += 32768;
 
-        if (iSettingsRandomGroupsContented != globals.iSettingsRandomGroups) globals.iRandomPos = 0;
+        if (iSettingsRandomGroupsOld != globals.iSettingsRandomGroups) globals.iRandomPos = 0;
 
         globals.iSettingsTimingOwn = 0;
         if (tglTimingOwn1.isOn)
