@@ -95,7 +95,7 @@ public class DialogFavouritelistNew : MonoBehaviour
         favCode = db.AddFavoriteCode(snameFormat(sname), sCode);
         Debug.Log($"Saved id={favCode.id}, name='{favCode.name}', code='{favCode.code}'");
         globals.iSelectedFavouriteId = favCode.id;
-        globals.iRandomSettings = 1;
+        globals.iRandomSettings = Constants.RANDOM_FAVOURITES;
         globals.bSettingsNeedSave = true;
         globals.bSettingsNeedLoad = true;
         favouritelist.bNeedListReload = true;
@@ -111,7 +111,7 @@ public class DialogFavouritelistNew : MonoBehaviour
         objFavourites.loadFavouritesCode(iLen);
         sCode = objFavourites.GenerateCodeFromFavourites();
         db.UpdateFavoriteCodeById(globals.iSelectedFavouriteId, sCode);
-        globals.iRandomSettings = 1;
+        globals.iRandomSettings = Constants.RANDOM_FAVOURITES;
         globals.bSettingsNeedSave = true;
         globals.bSettingsNeedLoad = true;
         globals.bReloadFavourites = true;

@@ -34,9 +34,9 @@ public class SettingsRepeat : MonoBehaviour
     private void SettingsLoad()
     {
         // Глобальные настройки
-	    if((globals.iRandomSettings& 0x2) > 0) { tglRandomGroups.isOn = true; }
-	    if((globals.iRandomSettings& 0x10)> 0) { tglBodyGroups.isOn = true; }
-        if ((globals.iRandomSettings & 0x1) > 0) { tglRandomGroups.isOn = true; }
+	    if((globals.iRandomSettings& Constants.RANDOM_GROUPS) > 0) { tglRandomGroups.isOn = true; }
+	    if((globals.iRandomSettings& Constants.RANDOM_BODY_GROUPS)> 0) { tglBodyGroups.isOn = true; }
+        if ((globals.iRandomSettings & Constants.RANDOM_FAVOURITES) > 0) { tglRandomGroups.isOn = true; }
 
         return;
 

@@ -76,8 +76,8 @@ public class favourite_Icon : MonoBehaviour
         }
 
         if(globals.iFavCount<3) { // If less than 3 favourites remaining then don't try to randomize from them
-            if(1==globals.iRandomSettings) {
-                globals.iRandomSettings=2;
+            if(Constants.RANDOM_FAVOURITES==globals.iRandomSettings) {
+                globals.iRandomSettings=Constants.RANDOM_GROUPS;
                 globals.bSettingsNeedSave=true;
                 globals.bSettingsNeedLoad=true;
             }

@@ -161,7 +161,7 @@ public class playlist : MonoBehaviour
 		iPoolSize = 0;
 
 		// Bit 0 of iRandomSettings selects favourites, but only with at least 3 of them.
-		if ((globals.iRandomSettings & 1) > 0 && globals.iFavCount >= 3)
+		if ((globals.iRandomSettings & Constants.RANDOM_FAVOURITES) > 0 && globals.iFavCount >= 3)
 		{
 			//playlist of favourites
 			if (iRandomPos >= globals.iFavCount)

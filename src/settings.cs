@@ -496,13 +496,12 @@ public class settings : MonoBehaviour
         else
             goOwnTimes.SetActive(false);
 
-        // iRandomSettings bits: 1 = random favourites, 2 = random groups, plus the
-        // Constants.RANDOM_BODY_GROUPS, RANDOM_SITTING and RANDOM_STANDING bits. SettingsChange writes
-        // BodyGroup as the literal 16, so the constant must stay 16.
-        if ((globals.iRandomSettings & 1) > 0)
+        // iRandomSettings bits: Constants.RANDOM_FAVOURITES, RANDOM_GROUPS, RANDOM_BODY_GROUPS,
+        // RANDOM_SITTING and RANDOM_STANDING.
+        if ((globals.iRandomSettings & Constants.RANDOM_FAVOURITES) > 0)
             tglRandomFav.SetIsOnWithoutNotify(true);
 
-        if ((globals.iRandomSettings & 2) > 0)
+        if ((globals.iRandomSettings & Constants.RANDOM_GROUPS) > 0)
             tglRandomGroups.SetIsOnWithoutNotify(true);
 
         if ((globals.iRandomSettings & Constants.RANDOM_BODY_GROUPS) > 0)
@@ -974,13 +973,13 @@ public class settings : MonoBehaviour
         // Sitting, so their old bits are cleared first.
         globals.iRandomSettings &= ~(Constants.RANDOM_SITTING | Constants.RANDOM_STANDING);
         if (tglRandomFav.isOn)
-            globals.iRandomSettings = 1;
+            globals.iRandomSettings = Constants.RANDOM_FAVOURITES;
 
         if (tglRandomGroups.isOn)
-            globals.iRandomSettings = 2;
+            globals.iRandomSettings = Constants.RANDOM_GROUPS;
 
         if (tglBodyGroups.isOn)
-            globals.iRandomSettings = 16;
+            globals.iRandomSettings = Constants.RANDOM_BODY_GROUPS;
 
         if (tglRandomSitting.isOn)
             globals.iRandomSettings += Constants.RANDOM_SITTING;
