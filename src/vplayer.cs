@@ -23,7 +23,7 @@ public class vplayer : MonoBehaviour
     private static string sSubtitlePrev = "";
     private float fPrevPos;
     public RawImage raw;
-    private float myScale;
+    private float fCanvasScale;
     public VideoPlayer player;
     public AudioSource aSourceSpeak;
     public AudioSource aSourceMusic;
@@ -62,7 +62,7 @@ public class vplayer : MonoBehaviour
     public Toggle tglFavourite;
     public Toggle tglFavouriteBig;
     public Toggle tglFavouriteP;
-    private bool myWait = false;
+    private bool bSeekPending = false;
     private float clickDelay = 0.0f;
     public favourites objFavourites;
     public Image imgFade;
@@ -95,7 +95,7 @@ public class vplayer : MonoBehaviour
     {
         // While a seek is pending, the hide timer keeps restarting, so the menu stays visible
         // until playback catches up.
-        if (myWait)
+        if (bSeekPending)
             Fadetime = player.frame;
 
         // The menu hides only while playing, in landscape, with the pointer off the menu, and 100
@@ -284,7 +284,7 @@ public class vplayer : MonoBehaviour
         // The view is logged at load time, whether or not the video later plays to the end.
         dbUser.LogView(iVideo, 1);
         fBegintime = 0;
-        iSelectedVideo = iVideo; ;
+        iSelectedVideo = iVideo;
         srt.LoadSrt(iSelectedVideo);
 
         txtSrt.CrossFadeAlpha(1, 0.3f, false);
@@ -319,8 +319,8 @@ public class vplayer : MonoBehaviour
         ShowExInstructions();
         // Volume is stored as an integer from 0 to 1000 and maps to a slider value from 0 to 1.
         // For example, 750 becomes 0.75.
-        sldVolume.value = (float)globals.iVolume / 1000f;
-        sldVolumeBig.value = (float)globals.iVolume / 1000f;
+        sldVolume.value = globals.iVolume / 1000f;
+        sldVolumeBig.value = globals.iVolume / 1000f;
         
         // In iPgmState, bit 0 is mute and bit 1 is subtitles. Update writes the same bits back.
         if((globals.iPgmState & 1) >0)
@@ -421,7 +421,7 @@ public class vplayer : MonoBehaviour
                 // With encoding 1 the file carries 14 audio tracks, 0 to 13, and track 13 holds
                 // the music. Only one speech track and the music track end up enabled. Any other
                 // encoding is treated as a single track that feeds both sources.
-                if (globals.iEncoding == 1)
+                if (globals.iEncoding == (int)globals.videoSystem.EnumEncodingH264)
                 {
                     // These are track indices inside the file, not the language order used by
                     // iSettingsLanguage. FR is 3 and FI is 4, so the numbers are not alphabetical.
@@ -600,8 +600,8 @@ public class vplayer : MonoBehaviour
         // 2974.
         if ((ulong)(lFrame + 26) > player.frameCount)
             lFrame = (long)player.frameCount - 26;
-        // Seeks closer than 0.5 s apart are dropped. myWait then freezes the bar updates in Update
-        // until the playback position visibly moves.
+        // Seeks closer than 0.5 s apart are dropped. bSeekPending then freezes the bar updates in
+        // Update until the playback position visibly moves.
         if ((Time.time - clickDelay) > 0.5)
         {
             if (globals.bGuiSmallScreen)
@@ -617,7 +617,7 @@ public class vplayer : MonoBehaviour
             }
 
             clickDelay = Time.time;
-            myWait = true;
+            bSeekPending = true;
         }
     }
 
@@ -758,7 +758,7 @@ public class vplayer : MonoBehaviour
     void ShowSubtitles(double dTime)
     {
         int ii = 0;
-        int msec = 0; ;
+        int msec = 0;
         string sSubtitle = "";
         bool bShowSubtitles = false;
 
@@ -816,7 +816,7 @@ public class vplayer : MonoBehaviour
     void Update()
     {
         PlayerMenuHandler();
-        myScale = canvas.scaleFactor;
+        fCanvasScale = canvas.scaleFactor;
         int iScreenHeight = 0;
         int iScreenWidth = 0;
         float fScale = 1;
@@ -840,8 +840,8 @@ public class vplayer : MonoBehaviour
             fScale = fScaleWidth;
         }
 
-        iScreenHeight = (int)(720 * fScale * (1 / myScale));
-        iScreenWidth = (int)(1280 * fScale * 1 / myScale);
+        iScreenHeight = (int)(720 * fScale * (1 / fCanvasScale));
+        iScreenWidth = (int)(1280 * fScale * 1 / fCanvasScale);
 
         raw.GetComponent<RectTransform>().sizeDelta = new Vector2(iScreenWidth, iScreenHeight);
         imgFade.GetComponent<RectTransform>().sizeDelta = new Vector2(iScreenWidth, iScreenHeight);
@@ -918,14 +918,14 @@ public class vplayer : MonoBehaviour
 
         if (iPlayerState == 1)
         {
-            float iPos = 0;
+            float fPos = 0;
             int sec = 0;
             int totSec = 0;
             int min = 0;
             int totMin = 0;
             string time = "";
 
-            iPos = ((float)player.frame) / ((float)player.frameCount);
+            fPos = ((float)player.frame) / ((float)player.frameCount);
 
             if (player.frameRate > 0 && player.frame > 0)
             {
@@ -958,11 +958,11 @@ public class vplayer : MonoBehaviour
 
             // A position jump of more than 1 % means a pending seek has taken effect, so the bar
             // may follow playback again.
-            if (iPos > fPrevPos + 0.01 || iPos < fPrevPos - 0.01)
-                myWait = false;
-            fPrevPos = iPos;
+            if (fPos > fPrevPos + 0.01 || fPos < fPrevPos - 0.01)
+                bSeekPending = false;
+            fPrevPos = fPos;
 
-            if ((Time.time - clickDelay) > 0.3 && myWait == false)
+            if ((Time.time - clickDelay) > 0.3 && bSeekPending == false)
             {
                 bar.value = fPrevPos;
                 barBig.value = fPrevPos;
