@@ -228,7 +228,7 @@ public class FavouriteList : MonoBehaviour
 
     private GameObject AddListItem(string sValue, int iId, string sCode)
     {
-        GameObject go = Instantiate(goTemplate, Parent) as GameObject;
+        GameObject go = Instantiate(goTemplate, Parent);
         go.SetActive(true);
         go.transform.Find("Label").GetComponent<TextMeshProUGUI>().text = db.GetTranslatedFavouriteName(sValue);
         go.transform.Find("Id").GetComponent<TextMeshProUGUI>().text = iId.ToString();

@@ -107,18 +107,18 @@ public class exloader : MonoBehaviour
         {
             return null;
         }
-        GameObject go_ = Instantiate(goTemplate_, Parent_) as GameObject;
+        GameObject go_ = Instantiate(goTemplate_, Parent_);
         go_.SetActive(true);
         if (99999 != iEx)
         {
             go_.transform.Find("labNumber").GetComponent<TextMeshProUGUI>().text = iEx.ToString();
-            GameObject goZ = go_.transform.Find("labNumber").gameObject;
+            GameObject goNumber = go_.transform.Find("labNumber").gameObject;
             if (1 == globals.iDebugMode)
             {
-                goZ.SetActive(true);
+                goNumber.SetActive(true);
             }
             else
-                goZ.SetActive(false);
+                goNumber.SetActive(false);
 
             go_.transform.Find("labName").GetComponent<TextMeshProUGUI>().text = parser.Txt("EXU_" + iEx.ToString());
             // The tile picture is loaded from Resources by exercise number, so each exercise needs

@@ -23,10 +23,9 @@ public class favourites_list : MonoBehaviour
         TemplateExName.text = parser.Txt("EX_" + iEx);
         // The sprite is loaded by exercise number from Resources. A missing sprite gives a null
         // image.
-        var tex = Resources.Load("ExImages/" + iEx, typeof(Sprite));
-        exImg.sprite = tex as Sprite;
+        exImg.sprite = Resources.Load("ExImages/" + iEx, typeof(Sprite)) as Sprite;
 
-        GameObject go = Instantiate(goTemplate_, Parent_) as GameObject;
+        GameObject go = Instantiate(goTemplate_, Parent_);
         go.SetActive(true);
 
         return go;
