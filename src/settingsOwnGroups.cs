@@ -27,7 +27,7 @@ public class settingsOwnGroups : MonoBehaviour
     public Toggle tglStanding;
 
     /// <summary>
-    /// Never read or written by the shown methods.
+    /// Not used anywhere in this class.
     /// </summary>
     int iGroupCountPrev = 0;
 
