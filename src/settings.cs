@@ -496,13 +496,12 @@ public class settings : MonoBehaviour
         else
             goOwnTimes.SetActive(false);
 
-        // iRandomSettings bits: 1 = random favourites, 2 = random groups, plus the
-        // Constants.RANDOM_BODY_GROUPS, RANDOM_SITTING and RANDOM_STANDING bits. SettingsChange writes
-        // BodyGroup as the literal 16, so the constant must stay 16.
-        if ((globals.iRandomSettings & 1) > 0)
+        // iRandomSettings bits: Constants.RANDOM_FAVOURITES, RANDOM_GROUPS, RANDOM_BODY_GROUPS,
+        // RANDOM_SITTING and RANDOM_STANDING.
+        if ((globals.iRandomSettings & Constants.RANDOM_FAVOURITES) > 0)
             tglRandomFav.SetIsOnWithoutNotify(true);
 
-        if ((globals.iRandomSettings & 2) > 0)
+        if ((globals.iRandomSettings & Constants.RANDOM_GROUPS) > 0)
             tglRandomGroups.SetIsOnWithoutNotify(true);
 
         if ((globals.iRandomSettings & Constants.RANDOM_BODY_GROUPS) > 0)
@@ -974,13 +973,13 @@ public class settings : MonoBehaviour
         // Sitting, so their old bits are cleared first.
         globals.iRandomSettings &= ~(Constants.RANDOM_SITTING | Constants.RANDOM_STANDING);
         if (tglRandomFav.isOn)
-            globals.iRandomSettings = 1;
+            globals.iRandomSettings = Constants.RANDOM_FAVOURITES;
 
         if (tglRandomGroups.isOn)
-            globals.iRandomSettings = 2;
+            globals.iRandomSettings = Constants.RANDOM_GROUPS;
 
         if (tglBodyGroups.isOn)
-            globals.iRandomSettings = 16;
+            globals.iRandomSettings = Constants.RANDOM_BODY_GROUPS;
 
         if (tglRandomSitting.isOn)
             globals.iRandomSettings += Constants.RANDOM_SITTING;
@@ -1007,7 +1006,7 @@ public class settings : MonoBehaviour
 
         // The old mask is kept so iRandomPos resets only when the selection actually differs.
         // Re-saving unchanged toggles keeps the current position.
-        int iBodyGroupsContented = globals.iSettingsBodyGroups;
+        int iBodyGroupsOld = globals.iSettingsBodyGroups;
         globals.iSettingsBodyGroups = 0;
         if (tglBodySit.isOn)
             globals.iSettingsBodyGroups += 1;
@@ -1032,10 +1031,10 @@ public class settings : MonoBehaviour
         if (tglBodyGroup9.isOn)
             globals.iSettingsBodyGroups += 1024;
 
-        if (iBodyGroupsContented != globals.iSettingsBodyGroups) globals.iRandomPos = 0;
+        if (iBodyGroupsOld != globals.iSettingsBodyGroups) globals.iRandomPos = 0;
 
         // Same rule as body groups: reset iRandomPos only on a real change in the mask.
-        int iSettingsRandomGroupsContented = globals.iSettingsRandomGroups;
+        int iSettingsRandomGroupsOld = globals.iSettingsRandomGroups;
         globals.iSettingsRandomGroups = 0;
         if (tglRandomGroup1.isOn)
             globals.iSettingsRandomGroups += 1;
@@ -1070,7 +1069,7 @@ public class settings : MonoBehaviour
         if (tglRandomGroup16.isOn)
             globals.iSettingsRandomGroups += 32768;
 
-        if (iSettingsRandomGroupsContented != globals.iSettingsRandomGroups) globals.iRandomPos = 0;
+        if (iSettingsRandomGroupsOld != globals.iSettingsRandomGroups) globals.iRandomPos = 0;
 
         globals.iSettingsTimingOwn = 0;
         if (tglTimingOwn1.isOn)
