@@ -404,8 +404,8 @@ public class clicktest2 : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Clicks are only read in program state 2 and while the figure is shown.
-        if (globals.iProgramState != 2) return;
+        // Clicks are only read on the settings screen and while the figure is shown.
+        if (globals.iProgramState != (int)globals.eMainState.eSettings) return;
         if (!goBody.activeSelf) { return; }
 
         if (Input.GetMouseButton(0))

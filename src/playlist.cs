@@ -309,16 +309,16 @@ public class playlist : MonoBehaviour
 	void Update()
 	{
 		// Reset autorun if user leaves while it is scheduled
-		if (globals.iProgramState != 4 && autorunCoroutine != null)
+		if (globals.iProgramState != (int)globals.eMainState.eTiming && autorunCoroutine != null)
 		{
 			StopCoroutine(autorunCoroutine);
 			autorunCoroutine = null;
 		}
 
 		// Handle mode_autorun setting - show video after 5 seconds
-		if (1 == globals.iModeAutorun && 4 == globals.iProgramState && iProgramStateTracked != 4)
+		if (1 == globals.iModeAutorun && (int)globals.eMainState.eTiming == globals.iProgramState && iProgramStateTracked != (int)globals.eMainState.eTiming)
 		{
-			iProgramStateTracked = 4;
+			iProgramStateTracked = (int)globals.eMainState.eTiming;
 			Debug.Log("playlist: mode_autorun scheduling (entered iProgramState 4)");
 			// Cancel any previous schedule if re-entering quickly
 			if (autorunCoroutine != null)
@@ -327,7 +327,7 @@ public class playlist : MonoBehaviour
 			}
 			autorunCoroutine = StartCoroutine(ModeAutorun());
 		}
-		else if (globals.iProgramState != 4)
+		else if (globals.iProgramState != (int)globals.eMainState.eTiming)
 		{
 			iProgramStateTracked = globals.iProgramState;
 		}

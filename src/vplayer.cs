@@ -131,7 +131,7 @@ public class vplayer : MonoBehaviour
         }
         else
         {
-            globals.iProgramState = 7;
+            globals.iProgramState = (int)globals.eMainState.ePlayer;
             InitVideo(globals.iSelectedVideo, false);
         }
     }
@@ -201,7 +201,7 @@ public class vplayer : MonoBehaviour
         }
         else
         {
-            globals.iProgramState = 7;
+            globals.iProgramState = (int)globals.eMainState.ePlayer;
             InitVideo(globals.iSelectedVideo, false);
         }
     }
@@ -892,7 +892,7 @@ public class vplayer : MonoBehaviour
 
         // A finished download only starts playback while the player screen (program state 7) is
         // active and no download-all is running.
-        if (1 == globals.iDownloadStatus && globals.bDownloadAll ==false && globals.iProgramState == 7)
+        if (1 == globals.iDownloadStatus && globals.bDownloadAll ==false && globals.iProgramState == (int)globals.eMainState.ePlayer)
         {
             globals.iDownloadStatus = 0;
             SetPlayerState(1);
